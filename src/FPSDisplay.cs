@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Kept as an empty component.
+/// </summary>
+public class FPSDisplay : MonoBehaviour
+{
+}
