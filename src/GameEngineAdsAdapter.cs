@@ -43,6 +43,12 @@ public partial class GameEngineAdsAdapter
         return;
     }
 
+    public virtual bool GetCurrentBannerDimensions(out Rect banner)
+    {
+        banner = new Rect(0, 0, 0, 0);
+        return false;
+    }
+
 
 }
 
@@ -62,50 +68,91 @@ public class GameEngineAdsAdapterHeyzap : GameEngineAdsAdapter
 
     public GameEngineAdsAdapterHeyzap()
     {
-        
+        HZInterstitialAd.SetDisplayListener(listenerForInterstitial);
+        HZVideoAd.SetDisplayListener(listenerForInterstitial);
+        HZIncentivizedAd.SetDisplayListener(listenerForIncentivized);
+        bannerListener = listenerForBanner;
+        HZBannerAd.SetDisplayListener(bannerListener);
+        showOptions = new HZBannerShowOptions();
+        Fetch();
     }
 
     public void PauseAudioListener()
     {
-        
+        previousAudioVolume = AudioListener.volume;
+        AudioListener.volume = 0f;
+        AudioListener.pause = true;
     }
 
     public void ResumeAudioListener()
     {
-      
+        AudioListener.pause = false;
+        AudioListener.volume = previousAudioVolume;
     }
 
     public void Fetch()
     {
-        
+        HZInterstitialAd.Fetch();
+        HZVideoAd.Fetch();
+        HZIncentivizedAd.Fetch();
     }
 
     public override bool ShowInterstitial()
     {
-        
-        return false;
+        if (!HZInterstitialAd.IsAvailable())
+        {
+            HZInterstitialAd.Fetch();
+            return false;
+        }
+        HZInterstitialAd.Show();
+        return true;
     }
 
     public override bool ShowVideo()
     {
-        return false;
+        if (!HZVideoAd.IsAvailable())
+        {
+            HZVideoAd.Fetch();
+            return false;
+        }
+        HZVideoAd.Show();
+        return true;
     }
 
     public override bool ShowRewardedVideo()
     {
-  
-     return false;
+        if (!HZIncentivizedAd.IsAvailable())
+        {
+            HZIncentivizedAd.Fetch();
+            return false;
+        }
+        HZIncentivizedAd.Show();
+        return true;
     }
 
 
     public override void ShowBanner(bool showOnTop = true, bool forceReload = false)
     {
-        
+        if (forceReload)
+        {
+            HZBannerAd.Destroy();
+        }
+        showOptions.Position = showOnTop ? HZBannerShowOptions.POSITION_TOP : HZBannerShowOptions.POSITION_BOTTOM;
+        HZBannerAd.ShowWithOptions(showOptions);
+        bannerVisible = true;
     }
 
     public override void HideBanner(bool destroy = false)
     {
-       
+        if (destroy)
+        {
+            HZBannerAd.Destroy();
+        }
+        else
+        {
+            HZBannerAd.Hide();
+        }
+        bannerVisible = false;
     }
 
   
@@ -115,18 +162,50 @@ public class GameEngineAdsAdapterHeyzap : GameEngineAdsAdapter
     {
         banner = new Rect(0, 0, 0, 0);
 
-        return false;
+        if (!bannerVisible)
+        {
+            return false;
+        }
+        return HZBannerAd.GetCurrentBannerDimensions(out banner);
     }
 
     private void listenerForInterstitial(string adState, string adTag)
     {
+        if (adState == "show")
+        {
+            GameEngineAds.Instance.lastInterstitialAd = System.DateTime.Now;
+            PauseAudioListener();
+            GameEngineAds.Instance.WillShowInterstitial();
+        }
+        else if (adState == "hide")
+        {
+            ResumeAudioListener();
+            GameEngineAds.Instance.WillHideInterstitial();
+            Fetch();
+        }
     }
 
     private void listenerForIncentivized(string adState, string adTag)
     {
+        if (adState == "show")
+        {
+            PauseAudioListener();
+            GameEngineAds.Instance.WillShowInterstitial();
+        }
+        else if (adState == "complete")
+        {
+            GameEngineAds.Instance.RewardedInterstitialComplete();
+        }
+        else if (adState == "hide")
+        {
+            ResumeAudioListener();
+            GameEngineAds.Instance.WillHideInterstitial();
+            HZIncentivizedAd.Fetch();
+        }
     }
 
     private static void listenerForBanner(string adState, string adTag)
     {
+        Debug.Log("GameEngineAdsAdapterHeyzap: banner " + adState);
     }
 }

@@ -54,8 +54,9 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 
     /// <summary>
     /// The 4x4 texture is a placeholder; LoadImage resizes it to the decoded image. The result is
-    /// scaled to 1024x1024 and written to the cache path, where the next config load reads it
-    /// instead of downloading. A name containing ".jpg" selects JPG encoding, anything else PNG.
+    /// scaled to 1024x1024, written to the cache path, where the next config load reads it
+    /// instead of downloading, and returned for showing now. A name containing ".jpg" selects JPG
+    /// encoding, anything else PNG.
     /// </summary>
     public Texture2D DownloadNewsfeedImage(WWW www, string filename, string filepath)
     {

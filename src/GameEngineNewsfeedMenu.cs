@@ -145,8 +145,9 @@ public class GameEngineNewsfeedMenu : MonoBehaviour
         // events.
         GameEngine.screenPropertiesChanged += OnScreenPropertiesChanged;
         GameEngineSingleton<GameEngineAds>.Instance.WillShowInterstitial();
+        // The menu stays open: Update enables and fades in the close button, and OnCloseClicked
+        // closes it.
         this.buttonCloseButton.interactable = false;
-
         Close();
     }
 

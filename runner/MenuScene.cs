@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// The quick-game team picker scene, built in code with the objects the menu binds: the
+/// "MenuManager", an EventSystem, the picker with its season and team scroll views, the two node
+/// prefabs, and the menus it goes to on Back and Next (plain menus). Run picks as a player would.
+/// </summary>
+public static class MenuScene {
+
+    public const string seasonNodePrefabPath = "Menus/PanelSeasonSmallPreviewNode";
+    public const string teamNodePrefabPath = "Menus/PanelTeamNode";
+
+    /// <summary>
+    /// Builds the scene; the picker, the game-mode select menu and the game settings menu start
+    /// inactive, as menus do until MenuManager shows them.
+    /// </summary>
+    public static MenuGameModeQuickGame Build() {
+        new GameObject("MenuManager", typeof(MenuManager));
+        new GameObject("EventSystem", typeof(EventSystem));
+        Transform canvas = new GameObject("Canvas").transform;
+
+        GameObject menuObject = NewChild("MenuGameModeQuickGame", canvas);
+        menuObject.SetActive(false);
+        MenuGameModeQuickGame menu = menuObject.AddComponent<MenuGameModeQuickGame>();
+
+        menu.menuGameModeSelect = NewMenu("MenuGameModeSelect", canvas);
+        menu.menuGameSettings = NewMenu("MenuGameSettings", canvas);
+
+        menu.labelQuickGame = NewChild("LabelQuickGame", menuObject.transform).AddComponent<Text>();
+
+        menu.scrollViewSeasonsLeft = NewScrollView("ScrollViewSeasonsLeft", menuObject.transform, out menu.panelSeasonNodesLeft);
+        menu.scrollViewSeasonsRight = NewScrollView("ScrollViewSeasonsRight", menuObject.transform, out menu.panelSeasonNodesRight);
+        menu.scrollViewTeamsLeft = NewScrollView("ScrollViewTeamsLeft", menuObject.transform, out menu.panelTeamNodesLeft);
+        menu.scrollViewTeamsRight = NewScrollView("ScrollViewTeamsRight", menuObject.transform, out menu.panelTeamNodesRight);
+
+        menu.teamSelectBackgroundLeft = NewChild("TeamSelectBackgroundLeft", menuObject.transform).transform;
+        menu.teamSelectBackgroundRight = NewChild("TeamSelectBackgroundRight", menuObject.transform).transform;
+
+        menu.buttonNext = NewChild("ButtonNext", menuObject.transform).AddComponent<Button>();
+        menu.buttonNext.onClick.AddListener(menu.OnNextClicked);
+        Button buttonBack = NewChild("ButtonBack", menuObject.transform).AddComponent<Button>();
+        buttonBack.onClick.AddListener(menu.OnBackClicked);
+
+        menu.prefabPanelSeasonNode = BuildSeasonNodePrefab();
+        menu.prefabPanelTeamNode = BuildTeamNodePrefab();
+        return menu;
+    }
+
+    /// <summary>
+    /// The season tile prefab in its plainest form: a Button on the node, a name label and a
+    /// highlight.
+    /// </summary>
+    public static PanelSeasonSmallPreviewNode BuildSeasonNodePrefab() {
+        GameObject node = Host.NewPrefab(seasonNodePrefabPath);
+        PanelSeasonSmallPreviewNode seasonNode = node.AddComponent<PanelSeasonSmallPreviewNode>();
+        seasonNode.button = node.AddComponent<Button>();
+        seasonNode.labelSeasonName = NewChild("LabelSeasonName", node.transform).AddComponent<Text>();
+        seasonNode.imageSelected = NewChild("ImageSelected", node.transform);
+        return seasonNode;
+    }
+
+    /// <summary>
+    /// The team card prefab in its plainest form: a name label, trophies, and the watch-video
+    /// panel with its button.
+    /// </summary>
+    public static PanelTeamNode BuildTeamNodePrefab() {
+        GameObject node = Host.NewPrefab(teamNodePrefabPath);
+        PanelTeamNode teamNode = node.AddComponent<PanelTeamNode>();
+        teamNode.labelTeamName = NewChild("LabelTeamName", node.transform).AddComponent<Text>();
+        teamNode.panelTrophies = NewChild("PanelTrophies", node.transform);
+        teamNode.panelWatchVideo = NewChild("PanelWatchVideo", node.transform);
+        teamNode.buttonWatchVideo = NewChild("ButtonWatchVideo", teamNode.panelWatchVideo.transform).AddComponent<Button>();
+        return teamNode;
+    }
+
+    /// <summary>
+    /// Arguments: left=&lt;season&gt;:&lt;team&gt; and right=&lt;season&gt;:&lt;team&gt; (season by name, team by
+    /// name or number; either part may be left out), and party for the party variant. Ends the
+    /// process when Next is refused, since there is no match to play.
+    /// </summary>
+    public static void Run(string[] args) {
+        bool party = Array.IndexOf(args, "party") >= 0;
+        string pickLeft = null;
+        string pickRight = null;
+        foreach (string arg in args) {
+            if (arg.StartsWith("left=")) pickLeft = arg.Substring(5);
+            if (arg.StartsWith("right=")) pickRight = arg.Substring(6);
+        }
+
+        MenuGameModeQuickGame menu = Build();
+        MenuManager menuManager = GameObject.Find("MenuManager").GetComponent<MenuManager>();
+        PlayerProfile profile = GameEngineSingleton<PlayerProfile>.Instance;
+
+        // What the game-mode select menu does before it opens the picker.
+        GameModeDefinition gameMode = profile.gameModeDefinitions.Find(x => x.gameMode == GameMode.QuickGame && x.partyMode == party);
+        if (gameMode == null && party) {
+            Console.WriteLine("menu: the data has no party variant of the quick game; quick game instead");
+            gameMode = profile.gameModeDefinitions.Find(x => x.gameMode == GameMode.QuickGame);
+        }
+        profile.selectedGameModeDefinition = gameMode;
+        menuManager.ShowMenu(menu.menuGameModeSelect);
+        menuManager.ShowMenu(menu);
+        Host.Run(3);
+
+        Console.WriteLine("== " + menu.labelQuickGame.text + " ==");
+        PrintSeasons(menu);
+        Console.WriteLine("Restored from storage (" + menu.storageKey + "): left " + Describe(menu.leftSeasonSelected, menu.leftTeamSelected) + ", right " + Describe(menu.rightSeasonSelected, menu.rightTeamSelected));
+        PrintSides(menu);
+
+        if (pickLeft != null) {
+            Pick(menu, true, pickLeft);
+        }
+        if (pickRight != null) {
+            Pick(menu, false, pickRight);
+        }
+        if (pickLeft != null || pickRight != null) {
+            PrintSides(menu);
+        }
+
+        Console.WriteLine("Next pressed");
+        ExecuteEvents.Execute(menu.buttonNext.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.submitHandler);
+        Host.Step(1f / 60f);
+
+        if (!menu.menuGameSettings.gameObject.activeSelf) {
+            Console.WriteLine("Next refused: the button is not interactable" + LockedReason(menu.leftTeamSelected) + LockedReason(menu.rightTeamSelected));
+            Console.WriteLine("menu: no match is played");
+            Environment.Exit(1);
+        }
+
+        Console.WriteLine("Next accepted: " + Describe(menu.leftSeasonSelected, profile.selectedTeam1) + " vs " + Describe(menu.rightSeasonSelected, profile.selectedTeam2));
+    }
+
+    static void PrintSeasons(MenuGameModeQuickGame menu) {
+        Console.WriteLine("Seasons:");
+        foreach (Transform node in menu.panelSeasonNodesLeft) {
+            SeasonDefinition season = node.GetComponent<PanelSeasonSmallPreviewNode>().seasonDefinition;
+            List<string> teams = season.teams.ConvertAll(x => TeamText(x));
+            Console.WriteLine("  " + season.seasonName + ": " + string.Join(", ", teams));
+        }
+    }
+
+    static void PrintSides(MenuGameModeQuickGame menu) {
+        PrintSide("Left ", menu.panelSeasonNodesLeft, menu.panelTeamNodesLeft, menu.scrollViewTeamsLeft);
+        PrintSide("Right", menu.panelSeasonNodesRight, menu.panelTeamNodesRight, menu.scrollViewTeamsRight);
+        Console.WriteLine("  Next " + (menu.buttonNext.interactable ? "enabled" : "disabled"));
+    }
+
+    static void PrintSide(string side, Transform seasonNodes, Transform teamNodes, GameEngineSnapScrollView scrollView) {
+        List<string> seasons = new List<string>();
+        foreach (Transform node in seasonNodes) {
+            PanelSeasonSmallPreviewNode seasonNode = node.GetComponent<PanelSeasonSmallPreviewNode>();
+            seasons.Add(seasonNode.selected ? "[" + seasonNode.seasonDefinition.seasonName + "]" : seasonNode.seasonDefinition.seasonName);
+        }
+        List<string> teams = new List<string>();
+        foreach (Transform node in teamNodes) {
+            string text = TeamText(node.GetComponent<PanelTeamNode>().teamDefinition);
+            teams.Add(node.GetSiblingIndex() == scrollView.currentPage ? "[" + text + "]" : text);
+        }
+        Console.WriteLine("  " + side + " seasons: " + string.Join(" | ", seasons));
+        Console.WriteLine("  " + side + " teams:   " + string.Join(" | ", teams));
+    }
+
+    static string TeamText(TeamDefinition team) {
+        return team.nameTeam + (team.RequiresVideoWatchToUnlock(false, true) ? " (locked)" : "");
+    }
+
+    static string Describe(SeasonDefinition season, TeamDefinition team) {
+        return (season == null ? "-" : season.seasonName) + ":" + (team == null ? "-" : team.nameTeam);
+    }
+
+    static string LockedReason(TeamDefinition team) {
+        if (team == null) return "; a side has no team";
+        if (team.RequiresVideoWatchToUnlock(false, true)) return "; " + team.nameTeam + " is locked behind rewarded videos";
+        return "";
+    }
+
+    /// <summary>
+    /// Picks "season:team" on one side: the season through SelectSeasonLeft/Right (the season
+    /// buttons' submit), the team by scrolling the team view to its page.
+    /// </summary>
+    static void Pick(MenuGameModeQuickGame menu, bool left, string pick) {
+        string[] parts = pick.Split(':');
+        string seasonText = parts[0];
+        string teamText = parts.Length > 1 ? parts[1] : "";
+        Transform seasonNodes = left ? menu.panelSeasonNodesLeft : menu.panelSeasonNodesRight;
+        Transform teamNodes = left ? menu.panelTeamNodesLeft : menu.panelTeamNodesRight;
+        string side = left ? "left" : "right";
+
+        if (seasonText != "") {
+            SeasonDefinition selected = left ? menu.leftSeasonSelected : menu.rightSeasonSelected;
+            int from = -1;
+            int to = -1;
+            foreach (Transform node in seasonNodes) {
+                SeasonDefinition season = node.GetComponent<PanelSeasonSmallPreviewNode>().seasonDefinition;
+                if (season == selected) from = node.GetSiblingIndex();
+                if (Matches(season.seasonName, seasonText) || Matches(season.name, seasonText)) to = node.GetSiblingIndex();
+            }
+            if (to < 0) {
+                Console.WriteLine("menu: no season '" + seasonText + "' on the " + side);
+            } else if (to != from) {
+                if (left) menu.SelectSeasonLeft(to - from); else menu.SelectSeasonRight(to - from);
+                Host.Step(1f / 60f);
+            }
+        }
+
+        if (teamText != "") {
+            int index = -1;
+            foreach (Transform node in teamNodes) {
+                TeamDefinition team = node.GetComponent<PanelTeamNode>().teamDefinition;
+                if (Matches(team.nameTeam, teamText) || Matches(team.nameShort, teamText) || team.no.ToString() == teamText) {
+                    index = node.GetSiblingIndex();
+                }
+            }
+            if (index < 0) {
+                Console.WriteLine("menu: no team '" + teamText + "' in the " + side + " season");
+            } else {
+                (left ? menu.scrollViewTeamsLeft : menu.scrollViewTeamsRight).ScrollTo(index, false);
+                Host.Step(1f / 60f);
+            }
+        }
+        Console.WriteLine("Picked " + side + ": " + (left ? Describe(menu.leftSeasonSelected, menu.leftTeamSelected) : Describe(menu.rightSeasonSelected, menu.rightTeamSelected)));
+    }
+
+    static bool Matches(string name, string text) {
+        return name != null && string.Equals(name.Replace(" ", ""), text.Replace(" ", ""), StringComparison.OrdinalIgnoreCase);
+    }
+
+    static Menu NewMenu(string name, Transform parent) {
+        GameObject menuObject = NewChild(name, parent);
+        menuObject.SetActive(false);
+        return menuObject.AddComponent<Menu>();
+    }
+
+    static GameEngineSnapScrollView NewScrollView(string name, Transform parent, out Transform content) {
+        GameEngineSnapScrollView scrollView = NewChild(name, parent).AddComponent<GameEngineSnapScrollView>();
+        content = NewChild("Content", scrollView.transform).transform;
+        scrollView.content = content;
+        return scrollView;
+    }
+
+    static GameObject NewChild(string name, Transform parent) {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent, false);
+        return child;
+    }
+}

@@ -1,0 +1,427 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Rewired;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The start: does the host's part. It registers the prefabs, optionally runs the quick-game
+/// picker, sets the PlayerProfile as the menus would, builds the match scene, runs the frame loop
+/// at 1/60 s as fast as it can and prints what a player sees, read from Game's public state each
+/// frame. Dialogs that pause the match are answered as a player would (OK, RESUME).
+///
+/// dotnet run --project runner -- [menu] [mode=QuickGame|Tutorial|Space|Shootout|Season|Skillgame|Party]
+///     [team1=no] [team2=no] [level=0..3] [time=0..4] [players=0..2] [seed=n] [frames=n]
+/// </summary>
+public static class Program
+{
+    const float FRAME = 1.0f / 60.0f;
+
+    class Options
+    {
+        public bool menu;
+        public string mode = "QuickGame";
+        public int team1 = -1;
+        public int team2 = -1;
+        public int level = 1;
+        public int time = 4;
+        public int players = 0;
+        public int seed = 1;
+        public int frames = -1;
+    }
+
+    public static int Main(string[] args)
+    {
+        Options options = Parse(args);
+        ServicePrefabs.Register();
+        UnityEngine.Random.InitState(options.seed);
+
+        if (options.menu)
+        {
+            MenuScene.Run(args);
+            Host.LoadScene();
+        }
+        PlayerProfile pp = GameEngineSingleton<PlayerProfile>.Instance;
+        if (!SetProfile(pp, options))
+        {
+            return 1;
+        }
+
+        Game game = MatchScene.Build();
+        Match match = new Match(game, pp);
+        int cap = options.frames > 0 ? options.frames : match.DefaultFrameCap();
+        Console.WriteLine("== " + pp.selectedGameModeDefinition.name + ": " + pp.selectedTeam1.nameTeam + " vs " + pp.selectedTeam2.nameTeam
+            + ", level " + pp.level + ", time " + pp.time + ", " + (pp.demo ? "demo" : pp.players + " player(s)") + ", seed " + options.seed + " ==");
+        int frame = 0;
+        for (; frame < cap && !match.finished; frame++)
+        {
+            match.DriveHumans();
+            Host.Step(FRAME);
+            match.Watch();
+            match.AnswerDialogs();
+        }
+        match.PrintEnd(frame, cap);
+        return 0;
+    }
+
+    static Options Parse(string[] args)
+    {
+        Options o = new Options();
+        foreach (string arg in args)
+        {
+            string[] kv = arg.Split('=');
+            string key = kv[0].ToLowerInvariant();
+            string value = kv.Length > 1 ? kv[1] : string.Empty;
+            switch (key)
+            {
+                case "menu": o.menu = true; break;
+                case "mode": o.mode = value; break;
+                case "team1": o.team1 = int.Parse(value, CultureInfo.InvariantCulture); break;
+                case "team2": o.team2 = int.Parse(value, CultureInfo.InvariantCulture); break;
+                case "level": o.level = Mathf.Clamp(int.Parse(value, CultureInfo.InvariantCulture), 0, 3); break;
+                case "time": o.time = Mathf.Clamp(int.Parse(value, CultureInfo.InvariantCulture), 0, 4); break;
+                case "players": o.players = Mathf.Clamp(int.Parse(value, CultureInfo.InvariantCulture), 0, 2); break;
+                case "seed": o.seed = int.Parse(value, CultureInfo.InvariantCulture); break;
+                case "frames": o.frames = int.Parse(value, CultureInfo.InvariantCulture); break;
+            }
+        }
+        if (o.menu && o.mode != "Party")
+        {
+            o.mode = "QuickGame";
+        }
+        return o;
+    }
+
+    /// <summary>
+    /// What the game-mode, team and settings menus set before the match scene loads. After the
+    /// quick-game picker (menu) the mode and the teams are already set.
+    /// </summary>
+    static bool SetProfile(PlayerProfile pp, Options o)
+    {
+        if (!o.menu)
+        {
+            bool party = o.mode == "Party";
+            GameMode gameMode;
+            if (!Enum.TryParse(party ? "QuickGame" : o.mode, out gameMode))
+            {
+                Console.WriteLine("unknown mode " + o.mode);
+                return false;
+            }
+            pp.selectedGameModeDefinition = pp.gameModeDefinitions.Find(x => x.gameMode == gameMode && x.partyMode == party);
+            if (pp.selectedGameModeDefinition == null)
+            {
+                Console.WriteLine("no game mode definition for " + o.mode);
+                return false;
+            }
+            pp.selectedTeam1 = Team(pp, o.team1 >= 0 ? o.team1 : 0);
+            pp.selectedTeam2 = Team(pp, o.team2 >= 0 ? o.team2 : 1);
+            if (pp.selectedTeam1 == null || pp.selectedTeam2 == null)
+            {
+                Console.WriteLine("unknown team number");
+                return false;
+            }
+        }
+        // The skill game is played by one human; the host plays that pad.
+        int players = pp.selectedGameModeDefinition.gameMode == GameMode.Skillgame ? Mathf.Max(1, o.players) : o.players;
+        pp.level = o.level;
+        pp.time = o.time;
+        pp.autoRun = false;
+        pp.homeMatch = true;
+        pp.demo = players == 0;
+        pp.players = players;
+        for (int i = 0; i < pp.playersTeam.Length; i++)
+        {
+            pp.playersTeam[i] = i < players ? (i % 2 == 0 ? Game.Team.Team1 : Game.Team.Team2) : Game.Team.NotSet;
+        }
+        pp.returnToMenuAfterGame = "MenuGameModeQuickGame";
+        return true;
+    }
+
+    static TeamDefinition Team(PlayerProfile pp, int no)
+    {
+        return pp.GetTeamByUniqueId(no);
+    }
+
+    /// <summary>
+    /// Watches one match: prints its events, plays the human pads and answers the dialogs.
+    /// </summary>
+    class Match
+    {
+        readonly Game game;
+        readonly PlayerProfile pp;
+        readonly GameMode mode;
+        Stick[] sticks;
+        Ball ball;
+        public bool finished;
+        int afterEnd = -1;
+
+        // Last seen state.
+        int period, kickoff, goal, out_, goalkick, corner, throwin, foul, penalty, shootout, end, endMatch;
+        int lastClockMark;
+        int skillLevelGoals = -1;
+        int dialogWait;
+        // Per pad: frames the button is still to be held, and which button.
+        readonly int[] pressFrames = new int[4];
+        readonly string[] pressButton = new string[4];
+        readonly int[] releaseWait = new int[4];
+
+        public Match(Game game, PlayerProfile pp)
+        {
+            this.game = game;
+            this.pp = pp;
+            mode = pp.selectedGameModeDefinition.gameMode;
+        }
+
+        public int DefaultFrameCap()
+        {
+            // The tutorial has no clock; it is watched for three minutes.
+            if (mode == GameMode.Tutorial) return 3 * 60 * 60;
+            if (mode == GameMode.Skillgame) return 10 * 60 * 60;
+            return 60 * 60 * 60;
+        }
+
+        string Name(int team)
+        {
+            TeamDefinition t = team == 1 ? pp.selectedTeam1 : pp.selectedTeam2;
+            return t != null ? t.nameShort : "Team" + team;
+        }
+
+        string Clock()
+        {
+            int minutes = (int)(Game.time / 3600.0f);
+            int seconds = (int)(Game.time % 3600.0f / 60.0f);
+            return "[" + minutes.ToString("00") + ":" + seconds.ToString("00") + "]";
+        }
+
+        string Score()
+        {
+            return Name(1) + " " + game.stat_score[1] + ":" + game.stat_score[2] + " " + Name(2);
+        }
+
+        void Print(string text)
+        {
+            Console.WriteLine(Clock() + " " + text);
+        }
+
+        /// <summary>
+        /// Which way a team attacks in this period: +1 toward +x, -1 toward -x.
+        /// </summary>
+        int AttackDir(int team)
+        {
+            return team == 1 ? -game.side : game.side;
+        }
+
+        public void Watch()
+        {
+            if (game.stat_score == null)
+            {
+                return; // Game.Start has not run yet.
+            }
+            if (sticks == null)
+            {
+                sticks = new Stick[game.sticks];
+                foreach (Stick s in UnityEngine.Object.FindObjectsOfType<Stick>())
+                {
+                    sticks[s.KI] = s;
+                }
+                ball = GameObject.Find("Ball").GetComponent<Ball>();
+                int active = 0;
+                foreach (Stick s in sticks) active += s.active ? 1 : 0;
+                Print("Line-up: " + active + " of " + sticks.Length + " sticks on the pitch");
+            }
+            if (mode == GameMode.Skillgame)
+            {
+                WatchSkillgame();
+                return;
+            }
+            if (game.period != period)
+            {
+                if (game.period == 2) Print("Second half, ends changed: " + Name(1) + " attacks " + (AttackDir(1) > 0 ? "right" : "left"));
+                else if (game.period == 3) Print("Extra time, ends changed: " + Name(1) + " attacks " + (AttackDir(1) > 0 ? "right" : "left"));
+                else if (game.period == 4) Print("Extra time second half, ends changed: " + Name(1) + " attacks " + (AttackDir(1) > 0 ? "right" : "left"));
+                else if (game.period == 5 && shootout == 0 && game.shootout != 0 || game.period == 5 && mode == GameMode.Shootout) Print("Penalty shoot-out");
+                period = game.period;
+            }
+            if (game.kickoff != 0 && kickoff == 0) Print("Kick-off " + Name(game.kickoff) + " (" + Score() + ")");
+            if (game.goal != 0 && goal == 0 && game.shootout == 0) Print("GOAL " + Name(game.goal) + "! " + Score());
+            if (game.out_ != 0 && out_ == 0 && game.shootout == 0) Print("Ball out at (" + game.outPos.x.ToString("0") + ", " + game.outPos.z.ToString("0") + "): " + OutText(game.out_));
+            if (game.goalkick == 0 && goalkick != 0) Print("Goal kick taken");
+            if (game.corner == 0 && corner != 0) Print("Corner taken");
+            if (game.throwin == (int)Game.Out.ThrowinDone && throwin != (int)Game.Out.ThrowinDone && throwin != 0) Print("Throw-in taken");
+            if (game.foul != 0 && foul == 0) Print("Foul by " + Name(game.foul) + " in the box");
+            if (game.penalty != 0 && penalty == 0 && game.shootout == 0 && mode != GameMode.Shootout) Print("Penalty for " + Name(game.penalty));
+            if (game.penalty == 0 && penalty != 0 && game.shootout == 0 && game.goal == 0 && goal == 0 && end == 0) Print("Penalty not scored");
+            if (game.end != 0 && end == 0)
+            {
+                if (game.endMatch != 0) Print("FINAL WHISTLE " + Score());
+                else if (game.period == 1) Print("Half time " + Score());
+                else if (game.period == 2) Print("Full time " + Score() + ": extra time");
+                else if (game.period == 3) Print("Extra time half time " + Score());
+                else if (game.period == 4) Print("End of extra time " + Score() + ": penalty shoot-out");
+            }
+            if (game.endMatch != 0 && endMatch == 0 && game.end != 0 && end != 0) Print("FINAL WHISTLE " + Score());
+            if (game.endMatch >= 3 && endMatch < 3)
+            {
+                Print("Result: " + (game.won == Game.Team.NotSet ? "draw" : Name((int)game.won) + " wins") + ", " + Score());
+                afterEnd = 60;
+            }
+            // The clock every 15 minutes of play.
+            int mark = (int)(Game.time / 3600.0f / 15.0f);
+            if (mark > lastClockMark && game.end == 0 && game.shootout == 0)
+            {
+                lastClockMark = mark;
+                Print(Score());
+            }
+            period = game.period; kickoff = game.kickoff; goal = game.goal; out_ = game.out_; goalkick = game.goalkick;
+            corner = game.corner; throwin = game.throwin; foul = game.foul; penalty = game.penalty; shootout = game.shootout;
+            end = game.end; endMatch = game.endMatch;
+            if (afterEnd > 0 && --afterEnd == 0)
+            {
+                finished = true;
+            }
+        }
+
+        string OutText(int o)
+        {
+            switch ((Game.Out)o)
+            {
+                case Game.Out.Goalkick1: return "goal kick " + Name(1);
+                case Game.Out.Goalkick2: return "goal kick " + Name(2);
+                case Game.Out.Corner1: return "corner " + Name(1);
+                case Game.Out.Corner2: return "corner " + Name(2);
+                case Game.Out.Throwin1: return "throw-in " + Name(1);
+                case Game.Out.Throwin2: return "throw-in " + Name(2);
+            }
+            return "out " + o;
+        }
+
+        void WatchSkillgame()
+        {
+            if (skillLevelGoals == -1)
+            {
+                skillLevelGoals = 0;
+                foreach (Skillgame level in GameObject.Find("Skillgames").GetComponentsInChildren<Skillgame>(true))
+                {
+                    int spots = 0;
+                    foreach (Transform child in level.transform) spots += child.name.StartsWith("BallPos") ? 1 : 0;
+                    Console.WriteLine("Skill game level " + level.name + (level.firstGame ? " (first)" : "") + ": " + spots + " ball spot(s)");
+                }
+            }
+            if (game.stat_score[1] != skillLevelGoals)
+            {
+                skillLevelGoals = game.stat_score[1];
+                Console.WriteLine("[" + game.getTimeAsString() + " s] Skill game goal " + skillLevelGoals);
+            }
+            if (game.hud.skillgameMenu.activeSelf && afterEnd < 0)
+            {
+                Console.WriteLine("[" + game.getTimeAsString() + " s] Skill game done: " + skillLevelGoals + " goal(s)");
+                afterEnd = 30;
+            }
+            if (afterEnd > 0 && --afterEnd == 0)
+            {
+                finished = true;
+            }
+        }
+
+        /// <summary>
+        /// A player reads a dialog for half a second and presses its button.
+        /// </summary>
+        public void AnswerDialogs()
+        {
+            DialogTutor dialog = UnityEngine.Object.FindObjectOfType<DialogTutor>();
+            bool pauseMenu = game.hud != null && game.hud.pauseMenu != null && game.hud.pauseMenu.activeSelf;
+            if (dialog == null && !pauseMenu)
+            {
+                dialogWait = 0;
+                return;
+            }
+            if (++dialogWait < 30)
+            {
+                return;
+            }
+            dialogWait = 0;
+            if (dialog != null)
+            {
+                dialog.panelButtonLeft.GetComponent<Button>().onClick.Invoke();
+            }
+            else
+            {
+                game.hud.pauseMenu.transform.Find("ButtonResume").GetComponent<Button>().onClick.Invoke();
+            }
+        }
+
+        /// <summary>
+        /// The host plays each human pad simply: the stick toward the ball, with the ball toward
+        /// the goal it attacks, a shot when near it, a tap to take a set piece.
+        /// </summary>
+        public void DriveHumans()
+        {
+            if (sticks == null || pp.demo)
+            {
+                return;
+            }
+            for (int i = 0; i < pp.players && i < 4; i++)
+            {
+                Player player = ReInput.players.GetPlayer(i);
+                int ctrl = game.hasCtrl[i];
+                Vector2 axis = Vector2.zero;
+                if (ctrl >= 0 && ball != null)
+                {
+                    Stick s = sticks[ctrl];
+                    if (game.hasBall == ctrl)
+                    {
+                        int dir = AttackDir((int)s.team);
+                        Vector2 toGoal = new Vector2(dir * Game.HALFX - s.pos3d.x, -s.pos3d.z);
+                        axis = toGoal.normalized;
+                        if (pressFrames[i] == 0 && releaseWait[i] == 0)
+                        {
+                            if (game.isSpecial) Press(i, "Button1", 6);
+                            else if (toGoal.magnitude < 28.0f) Press(i, "Button2", 12);
+                        }
+                    }
+                    else
+                    {
+                        Vector2 toBall = new Vector2(ball.x - s.pos3d.x, ball.z - s.pos3d.z);
+                        axis = toBall.magnitude > 0.5f ? toBall.normalized : Vector2.zero;
+                    }
+                }
+                player.SetAxis("Horizontal", axis.x);
+                player.SetAxis("Vertical", axis.y);
+                if (pressFrames[i] > 0)
+                {
+                    player.SetButton(pressButton[i], true);
+                    if (--pressFrames[i] == 0)
+                    {
+                        releaseWait[i] = 30;
+                    }
+                }
+                else
+                {
+                    player.SetButton("Button1", false);
+                    player.SetButton("Button2", false);
+                    if (releaseWait[i] > 0) releaseWait[i]--;
+                }
+            }
+        }
+
+        void Press(int pad, string button, int frames)
+        {
+            pressButton[pad] = button;
+            pressFrames[pad] = frames;
+        }
+
+        public void PrintEnd(int frame, int cap)
+        {
+            if (!finished)
+            {
+                Console.WriteLine(Clock() + " Stopped after " + frame + " frames (cap " + cap + "): " + (game.stat_score != null ? Score() : "not started"));
+            }
+            Console.WriteLine("Frames " + frame + " (" + (frame / 60) + " s of play), engine exceptions " + Host.exceptions.Count);
+            foreach (Exception e in Host.exceptions.GetRange(0, Math.Min(3, Host.exceptions.Count)))
+            {
+                Console.WriteLine("  " + e.GetType().Name + ": " + e.Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,69 @@
+// Stand-in for the Unity engine's Bounds (an axis-aligned bounding box).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public struct Bounds : IEquatable<Bounds>
+    {
+        Vector3 m_Center;
+        Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            m_Center = center;
+            m_Extents = size * 0.5f;
+        }
+
+        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+        public Vector3 min { get { return center - extents; } set { SetMinMax(value, max); } }
+        public Vector3 max { get { return center + extents; } set { SetMinMax(min, value); } }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            extents = (max - min) * 0.5f;
+            center = min + extents;
+        }
+
+        public void Encapsulate(Vector3 point)
+        {
+            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+        }
+
+        public void Encapsulate(Bounds bounds)
+        {
+            Encapsulate(bounds.center - bounds.extents);
+            Encapsulate(bounds.center + bounds.extents);
+        }
+
+        public bool Intersects(Bounds bounds)
+        {
+            Vector3 amin = min, amax = max, bmin = bounds.min, bmax = bounds.max;
+            return amin.x <= bmax.x && amax.x >= bmin.x
+                && amin.y <= bmax.y && amax.y >= bmin.y
+                && amin.z <= bmax.z && amax.z >= bmin.z;
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 amin = min, amax = max;
+            return point.x >= amin.x && point.x <= amax.x
+                && point.y >= amin.y && point.y <= amax.y
+                && point.z >= amin.z && point.z <= amax.z;
+        }
+
+        public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
+        public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
+
+        public override bool Equals(object other) { return other is Bounds && Equals((Bounds)other); }
+        public bool Equals(Bounds other) { return center.Equals(other.center) && extents.Equals(other.extents); }
+        public override int GetHashCode() { return center.GetHashCode() ^ (extents.GetHashCode() << 2); }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);
+        }
+    }
+}

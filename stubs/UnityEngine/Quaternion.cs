@@ -1,0 +1,228 @@
+// Stand-in for the Unity engine's Quaternion (rotations, left-handed, Euler order ZXY as Unity).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public struct Quaternion : IEquatable<Quaternion>
+    {
+        public const float kEpsilon = 1E-06f;
+
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+
+        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+        public void Set(float newX, float newY, float newZ, float newW) { x = newX; y = newY; z = newZ; w = newW; }
+
+        public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
+
+        public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
+        {
+            return new Quaternion(
+                lhs.w * rhs.x + lhs.x * rhs.w + lhs.y * rhs.z - lhs.z * rhs.y,
+                lhs.w * rhs.y + lhs.y * rhs.w + lhs.z * rhs.x - lhs.x * rhs.z,
+                lhs.w * rhs.z + lhs.z * rhs.w + lhs.x * rhs.y - lhs.y * rhs.x,
+                lhs.w * rhs.w - lhs.x * rhs.x - lhs.y * rhs.y - lhs.z * rhs.z);
+        }
+
+        public static Vector3 operator *(Quaternion rotation, Vector3 point)
+        {
+            float x2 = rotation.x * 2f, y2 = rotation.y * 2f, z2 = rotation.z * 2f;
+            float xx = rotation.x * x2, yy = rotation.y * y2, zz = rotation.z * z2;
+            float xy = rotation.x * y2, xz = rotation.x * z2, yz = rotation.y * z2;
+            float wx = rotation.w * x2, wy = rotation.w * y2, wz = rotation.w * z2;
+            Vector3 res;
+            res.x = (1f - (yy + zz)) * point.x + (xy - wz) * point.y + (xz + wy) * point.z;
+            res.y = (xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z;
+            res.z = (xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z;
+            return res;
+        }
+
+        public static bool operator ==(Quaternion lhs, Quaternion rhs) { return Dot(lhs, rhs) > 1f - kEpsilon; }
+        public static bool operator !=(Quaternion lhs, Quaternion rhs) { return !(lhs == rhs); }
+
+        public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
+
+        public static float Angle(Quaternion a, Quaternion b)
+        {
+            float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
+            return dot > 1f - kEpsilon ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
+        }
+
+        public static Quaternion Inverse(Quaternion rotation)
+        {
+            float n = Dot(rotation, rotation);
+            if (n <= 0f) return identity;
+            return new Quaternion(-rotation.x / n, -rotation.y / n, -rotation.z / n, rotation.w / n);
+        }
+
+        public static Quaternion Normalize(Quaternion q)
+        {
+            float mag = (float)Math.Sqrt(Dot(q, q));
+            if (mag < Mathf.Epsilon) return identity;
+            return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
+        }
+
+        public void Normalize() { this = Normalize(this); }
+        public Quaternion normalized { get { return Normalize(this); } }
+
+        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        {
+            Vector3 n = axis.normalized;
+            if (n.sqrMagnitude == 0f) return identity;
+            float half = angle * Mathf.Deg2Rad * 0.5f;
+            float s = (float)Math.Sin(half);
+            return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
+        }
+
+        // Unity applies z, then x, then y: q = qy * qx * qz.
+        public static Quaternion Euler(float x, float y, float z)
+        {
+            float hx = x * Mathf.Deg2Rad * 0.5f, hy = y * Mathf.Deg2Rad * 0.5f, hz = z * Mathf.Deg2Rad * 0.5f;
+            float sx = (float)Math.Sin(hx), cx = (float)Math.Cos(hx);
+            float sy = (float)Math.Sin(hy), cy = (float)Math.Cos(hy);
+            float sz = (float)Math.Sin(hz), cz = (float)Math.Cos(hz);
+            return new Quaternion(
+                cy * sx * cz + sy * cx * sz,
+                sy * cx * cz - cy * sx * sz,
+                cy * cx * sz - sy * sx * cz,
+                cy * cx * cz + sy * sx * sz);
+        }
+
+        public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
+
+        public Vector3 eulerAngles
+        {
+            get { return ToEuler(this); }
+            set { this = Euler(value.x, value.y, value.z); }
+        }
+
+        static float Wrap360(float a)
+        {
+            a %= 360f;
+            if (a < 0f) a += 360f;
+            if (a >= 360f) a -= 360f;
+            return a + 0f;
+        }
+
+        static Vector3 ToEuler(Quaternion q)
+        {
+            q = Normalize(q);
+            // Rotation matrix entries needed for R = Ry * Rx * Rz.
+            float m00 = 1f - 2f * (q.y * q.y + q.z * q.z);
+            float m02 = 2f * (q.x * q.z + q.w * q.y);
+            float m10 = 2f * (q.x * q.y + q.w * q.z);
+            float m11 = 1f - 2f * (q.x * q.x + q.z * q.z);
+            float m12 = 2f * (q.y * q.z - q.w * q.x);
+            float m20 = 2f * (q.x * q.z - q.w * q.y);
+            float m22 = 1f - 2f * (q.x * q.x + q.y * q.y);
+            float sx = Mathf.Clamp(-m12, -1f, 1f);
+            float ex = (float)Math.Asin(sx);
+            float ey, ez;
+            if (Math.Abs(sx) < 0.9999f)
+            {
+                ey = (float)Math.Atan2(m02, m22);
+                ez = (float)Math.Atan2(m10, m11);
+            }
+            else
+            {
+                ey = (float)Math.Atan2(-m20, m00);
+                ez = 0f;
+            }
+            return new Vector3(Wrap360(ex * Mathf.Rad2Deg), Wrap360(ey * Mathf.Rad2Deg), Wrap360(ez * Mathf.Rad2Deg));
+        }
+
+        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
+
+        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        {
+            Vector3 f = forward.normalized;
+            if (f.sqrMagnitude == 0f) return identity;
+            Vector3 r = Vector3.Cross(upwards, f);
+            if (r.sqrMagnitude < 1e-12f)
+            {
+                // up and forward are parallel: pick any perpendicular axis, as Unity does.
+                r = Vector3.Cross(Math.Abs(f.x) < 0.9f ? Vector3.right : Vector3.forward, f);
+            }
+            r = r.normalized;
+            Vector3 u = Vector3.Cross(f, r);
+            return FromBasis(r, u, f);
+        }
+
+        // Quaternion of the rotation matrix whose columns are r, u, f.
+        static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
+        {
+            float m00 = r.x, m01 = u.x, m02 = f.x;
+            float m10 = r.y, m11 = u.y, m12 = f.y;
+            float m20 = r.z, m21 = u.z, m22 = f.z;
+            float trace = m00 + m11 + m22;
+            Quaternion q;
+            if (trace > 0f)
+            {
+                float s = (float)Math.Sqrt(trace + 1f) * 2f;
+                q = new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s);
+            }
+            else if (m00 > m11 && m00 > m22)
+            {
+                float s = (float)Math.Sqrt(1f + m00 - m11 - m22) * 2f;
+                q = new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s);
+            }
+            else if (m11 > m22)
+            {
+                float s = (float)Math.Sqrt(1f + m11 - m00 - m22) * 2f;
+                q = new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s);
+            }
+            else
+            {
+                float s = (float)Math.Sqrt(1f + m22 - m00 - m11) * 2f;
+                q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s);
+            }
+            return Normalize(q);
+        }
+
+        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
+
+        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+        {
+            if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+            Quaternion q = new Quaternion(
+                a.x + (b.x - a.x) * t,
+                a.y + (b.y - a.y) * t,
+                a.z + (b.z - a.z) * t,
+                a.w + (b.w - a.w) * t);
+            return Normalize(q);
+        }
+
+        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
+
+        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
+        {
+            a = Normalize(a);
+            b = Normalize(b);
+            float cos = Dot(a, b);
+            if (cos < 0f)
+            {
+                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+                cos = -cos;
+            }
+            if (cos > 0.9995f) return LerpUnclamped(a, b, t);
+            float theta = (float)Math.Acos(cos);
+            float sin = (float)Math.Sin(theta);
+            float wa = (float)Math.Sin((1f - t) * theta) / sin;
+            float wb = (float)Math.Sin(t * theta) / sin;
+            return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
+        }
+
+        public override bool Equals(object other) { return other is Quaternion && Equals((Quaternion)other); }
+        public bool Equals(Quaternion other) { return x == other.x && y == other.y && z == other.z && w == other.w; }
+        public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
+        }
+    }
+}

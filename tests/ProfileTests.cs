@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class ProfileTests
+{
+    static PlayerProfile Start()
+    {
+        Host.Reset();
+        string dir = Path.Combine(Path.GetTempPath(), "profile-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+        return GameEngineSingleton<PlayerProfile>.Instance;
+    }
+
+    static PlayerProfile Reload()
+    {
+        Host.Reset();
+        return GameEngineSingleton<PlayerProfile>.Instance;
+    }
+
+    [Fact]
+    public void SavedQuickGameSelectionIsFoundAgain()
+    {
+        PlayerProfile pp = Start();
+        GameObject go = new GameObject("MenuGameModeQuickGame");
+        go.SetActive(false);
+        MenuGameModeQuickGame menu = go.AddComponent<MenuGameModeQuickGame>();
+        menu.storageKey = "QuickGame";
+        menu.leftSeasonSelected = pp.seasonDefinitions.Find(x => x.name == "Seasonnationalteam");
+        menu.rightSeasonSelected = pp.seasonDefinitions.Find(x => x.isLeague);
+        menu.leftTeamSelected = menu.leftSeasonSelected.teams[2];
+        menu.rightTeamSelected = null;
+        menu.SaveSelection();
+        GameEngineSingleton<GameEngineStorage>.Instance.Save();
+
+        pp = Reload();
+        GameEnginePropertyList plist = GameEngineSingleton<GameEngineStorage>.Instance.plist;
+        Assert.Equal("Seasonnationalteam", pp.GetSeasonByName(plist.getString("QuickGame_LeftSeason", null)).name);
+        Assert.True(pp.GetSeasonByName(plist.getString("QuickGame_RightSeason", null)).isLeague);
+        Assert.Equal(2, pp.GetTeamByUniqueId(plist.getInt("QuickGame_LeftTeam", -1)).no);
+        Assert.Null(pp.GetTeamByUniqueId(plist.getInt("QuickGame_RightTeam", -1)));
+        Assert.Null(pp.GetSeasonByName(plist.getString("PartyMode_LeftSeason", null)));
+    }
+
+    [Fact]
+    public void LockedTeamOpensOnlyAfterItsVideosAndStaysOpen()
+    {
+        PlayerProfile pp = Start();
+        TeamDefinition locked = pp.teamDefinitions.Find(x => x.videosToUnlock > 0);
+        Assert.False(pp.teamDefinitions.Find(x => x.videosToUnlock == 0).RequiresVideoWatchToUnlock(false, true));
+        int videos = locked.videosToUnlock;
+        for (int i = 0; i < videos; i++)
+        {
+            // Each video is counted in storage: the count goes on across reloads.
+            Assert.True(locked.RequiresVideoWatchToUnlock(false, true));
+            locked.IncWatchedVideos();
+            locked = Reload().GetTeamByUniqueId(locked.no);
+        }
+        Assert.False(locked.RequiresVideoWatchToUnlock(false, true));
+        Assert.False(Reload().GetTeamByUniqueId(locked.no).RequiresVideoWatchToUnlock(false, true));
+    }
+
+    [Fact]
+    public void SimuRoundFillsTheTableAndKnockOutFollowsIt()
+    {
+        PlayerProfile pp = Start();
+        UnityEngine.Random.InitState(1);
+        SeasonManager sm = GameEngineSingleton<SeasonManager>.Instance;
+        SeasonDefinition season = pp.seasonDefinitions.Find(x => x.name == "Seasonnationalteam");
+        TeamDefinition winner = pp.GetTeamByUniqueId(0);
+        TeamDefinition loser = pp.GetTeamByUniqueId(7);
+        for (int round = 0; round < season.groupRounds; round++)
+        {
+            Assert.False(sm.isKOPhase(season, winner));
+            sm.simuRound(season, winner, loser, Game.Team.Team1, 5, 0);
+        }
+        Assert.Equal(9, sm.getPoints(season, winner));
+        Assert.Equal(0, sm.getPoints(season, loser));
+        int others = 0;
+        foreach (TeamDefinition team in season.teams) others += sm.getPoints(season, team);
+        Assert.True(others - 9 >= season.groupRounds * 3 * 2);
+
+        season = Reload().seasonDefinitions.Find(x => x.name == "Seasonnationalteam");
+        sm = GameEngineSingleton<SeasonManager>.Instance;
+        winner = season.teams.Find(x => x.no == 0);
+        Assert.True(sm.isKOPhase(season, winner));
+        Assert.False(sm.isKOPhase(season, season.teams.Find(x => x.no == 7)));
+
+        TeamDefinition opponent = sm.getStandings(season)[1];
+        sm.simuRound(season, winner, opponent, Game.Team.Team2, 1, 2);
+        Assert.False(sm.isKOPhase(season, winner));
+        Assert.True(sm.isKOPhase(season, opponent));
+        Assert.Equal(9, sm.getPoints(season, winner));
+    }
+
+    [Fact]
+    public void TrophiesAndPartyCountersSurviveAReload()
+    {
+        PlayerProfile pp = Start();
+        GameModeDefinition quickGame = pp.gameModeDefinitions.Find(x => x.name == "QuickGame");
+        TeamDefinition team = pp.GetTeamByUniqueId(3);
+        GameEngineSingleton<SeasonManager>.Instance.saveTrophy(quickGame, team, SeasonManager.Trophy.Champion);
+        pp.partyPlayer.goalsSelfRound += 2;
+        pp.partyPlayer.goalsSelfTotal += 2;
+        pp.partyPlayer.goalsOtherTotal += 1;
+        GameEngineSingleton<GameEngineStorage>.Instance.Save();
+
+        pp = Reload();
+        SeasonManager sm = GameEngineSingleton<SeasonManager>.Instance;
+        quickGame = pp.gameModeDefinitions.Find(x => x.name == "QuickGame");
+        Assert.True(sm.hasTrophy(quickGame, pp.GetTeamByUniqueId(3), SeasonManager.Trophy.Champion));
+        Assert.False(sm.hasTrophy(quickGame, pp.GetTeamByUniqueId(3), SeasonManager.Trophy.Cup));
+        Assert.False(sm.hasTrophy(pp.gameModeDefinitions.Find(x => x.name == "Space"), pp.GetTeamByUniqueId(3), SeasonManager.Trophy.Champion));
+        Assert.Equal(2, pp.partyPlayer.goalsSelfRound);
+        Assert.Equal(2, pp.partyPlayer.goalsSelfTotal);
+        Assert.Equal(0, pp.partyPlayer.goalsOtherRound);
+        Assert.Equal(1, pp.partyPlayer.goalsOtherTotal);
+    }
+}
