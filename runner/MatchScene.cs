@@ -19,17 +19,29 @@ public static class MatchScene
     public static readonly int[] locationNumbers = { 0, 1, 2, 3, 4, 5, 10 };
 
     /// <summary>
-    /// Skill-game levels, in order: each level's ball spots (x, z), at most 3 (gaps C13).
+    /// Skill-game levels, in order, with each level's ball spots (x, z): three, since Game adds a
+    /// penalty for each of its three balls not scored, and no more fit (gaps C13).
     /// </summary>
     public static readonly Vector2[][] skillgameLevels =
     {
-        new Vector2[] { new Vector2(22.0f, 0.0f) },
-        new Vector2[] { new Vector2(20.0f, -8.0f), new Vector2(24.0f, 6.0f) },
-        new Vector2[] { new Vector2(18.0f, 10.0f), new Vector2(26.0f, 0.0f), new Vector2(21.0f, -10.0f) },
+        new Vector2[] { new Vector2(22.0f, 0.0f), new Vector2(26.0f, -8.0f), new Vector2(24.0f, 8.0f) },
+        new Vector2[] { new Vector2(20.0f, -12.0f), new Vector2(28.0f, 4.0f), new Vector2(18.0f, 12.0f) },
+        new Vector2[] { new Vector2(15.0f, 16.0f), new Vector2(30.0f, 0.0f), new Vector2(21.0f, -16.0f) },
     };
+
+    /// <summary>
+    /// The project's gravity: Ball.passTo sends a 25-unit pass of power 1 at ground speed 31.25
+    /// with lift 15, which lands at 25 units when g = 2 * 15 * 31.25 / 25 = 37.5.
+    /// </summary>
+    public static readonly Vector3 gravity = new Vector3(0.0f, -37.5f, 0.0f);
+    /// <summary>
+    /// Ball drag: a pass slows down and a loose ball rolls out instead of on for ever.
+    /// </summary>
+    public const float ballDrag = 0.5f;
 
     public static Game Build()
     {
+        Physics.gravity = gravity;
         // Game first: Ball.Awake looks it up by name.
         GameObject gameObject = new GameObject("Game");
         gameObject.AddComponent<AudioListener>();
@@ -220,12 +232,15 @@ public static class MatchScene
         GameObject model = NewObject("Model", visual, Vector3.zero);
         SkinnedMeshRenderer mesh = model.AddComponent<SkinnedMeshRenderer>();
         mesh.sharedMaterials = new Material[] { NewMaterial("Skin"), NewMaterial("Shirt"), NewMaterial("Pants"), NewMaterial("Socks"), NewMaterial("Gloves") };
+        // Ragdoll parts: kinematic, their colliders off until the stick faints.
         Transform hips = NewObject("Hips", visual, new Vector3(0.0f, 1.0f, 0.0f)).transform;
-        Transform head = NewObject("Head", hips, new Vector3(0.0f, 0.8f, 0.0f)).transform;
+        Transform head = NewObject("Head", visual, new Vector3(0.0f, 1.8f, 0.0f)).transform;
         Rigidbody[] parts = { hips.gameObject.AddComponent<Rigidbody>(), head.gameObject.AddComponent<Rigidbody>() };
         foreach (Rigidbody part in parts)
         {
             part.isKinematic = true;
+            part.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+            part.gameObject.AddComponent<BoxCollider>().enabled = false;
         }
         GameEngineAnimatedCharacter character = model.AddComponent<GameEngineAnimatedCharacter>();
         character.meshRenderer = mesh;
@@ -252,7 +267,7 @@ public static class MatchScene
         GameObject ballObject = new GameObject("Ball");
         ballObject.SetActive(false);
         ballObject.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-        ballObject.AddComponent<Rigidbody>();
+        ballObject.AddComponent<Rigidbody>().drag = ballDrag;
         ballObject.AddComponent<BoxCollider>();
         TrailRenderer trail = ballObject.AddComponent<TrailRenderer>();
         trail.sharedMaterial = NewMaterial("Trail");

@@ -6,8 +6,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The quick-game team picker scene, built in code with the objects the menu binds: the
-/// "MenuManager", an EventSystem, the picker with its season and team scroll views, the two node
-/// prefabs, and the menus it goes to on Back and Next (plain menus). Run picks as a player would.
+/// "MenuManager" holding the menus, an EventSystem, the picker with its season and team scroll
+/// views, the two node prefabs, and the menus it goes to on Back and Next (plain menus). Run
+/// picks as a player would.
 /// </summary>
 public static class MenuScene {
 
@@ -19,16 +20,16 @@ public static class MenuScene {
     /// inactive, as menus do until MenuManager shows them.
     /// </summary>
     public static MenuGameModeQuickGame Build() {
-        new GameObject("MenuManager", typeof(MenuManager));
+        // The menus are children of the MenuManager, where the Hud looks for the menu to return to.
+        Transform menus = new GameObject("MenuManager", typeof(MenuManager)).transform;
         new GameObject("EventSystem", typeof(EventSystem));
-        Transform canvas = new GameObject("Canvas").transform;
 
-        GameObject menuObject = NewChild("MenuGameModeQuickGame", canvas);
+        GameObject menuObject = NewChild("MenuGameModeQuickGame", menus);
         menuObject.SetActive(false);
         MenuGameModeQuickGame menu = menuObject.AddComponent<MenuGameModeQuickGame>();
 
-        menu.menuGameModeSelect = NewMenu("MenuGameModeSelect", canvas);
-        menu.menuGameSettings = NewMenu("MenuGameSettings", canvas);
+        menu.menuGameModeSelect = NewMenu("MenuGameModeSelect", menus);
+        menu.menuGameSettings = NewMenu("MenuGameSettings", menus);
 
         menu.labelQuickGame = NewChild("LabelQuickGame", menuObject.transform).AddComponent<Text>();
 
@@ -78,15 +79,17 @@ public static class MenuScene {
     }
 
     /// <summary>
-    /// Arguments: left=&lt;season&gt;:&lt;team&gt; and right=&lt;season&gt;:&lt;team&gt; (season by name, team by
-    /// name or number; either part may be left out), and party for the party variant. Ends the
-    /// process when Next is refused, since there is no match to play.
+    /// Arguments: left=&lt;season&gt;:&lt;team&gt; and right=&lt;season&gt;:&lt;team&gt; (season by the start of its
+    /// name or by asset name, team by name, short name or number; either part may be left out),
+    /// and party (or mode=Party) for the party variant. Ends the process with exit code 1 when
+    /// Next is refused, since there is no match to play.
     /// </summary>
     public static void Run(string[] args) {
-        bool party = Array.IndexOf(args, "party") >= 0;
+        bool party = false;
         string pickLeft = null;
         string pickRight = null;
         foreach (string arg in args) {
+            if (arg.ToLowerInvariant() == "party" || arg.ToLowerInvariant() == "mode=party") party = true;
             if (arg.StartsWith("left=")) pickLeft = arg.Substring(5);
             if (arg.StartsWith("right=")) pickRight = arg.Substring(6);
         }
@@ -108,7 +111,8 @@ public static class MenuScene {
 
         Console.WriteLine("== " + menu.labelQuickGame.text + " ==");
         PrintSeasons(menu);
-        Console.WriteLine("Restored from storage (" + menu.storageKey + "): left " + Describe(menu.leftSeasonSelected, menu.leftTeamSelected) + ", right " + Describe(menu.rightSeasonSelected, menu.rightTeamSelected));
+        bool saved = GameEngineSingleton<GameEngineStorage>.Instance.plist.getString(menu.storageKey + "_LeftSeason", null) != null;
+        Console.WriteLine((saved ? "Restored from storage (" : "Nothing in storage, defaults (") + menu.storageKey + "): left " + Describe(menu.leftSeasonSelected, menu.leftTeamSelected) + ", right " + Describe(menu.rightSeasonSelected, menu.rightTeamSelected));
         PrintSides(menu);
 
         if (pickLeft != null) {
@@ -132,13 +136,20 @@ public static class MenuScene {
         }
 
         Console.WriteLine("Next accepted: " + Describe(menu.leftSeasonSelected, profile.selectedTeam1) + " vs " + Describe(menu.rightSeasonSelected, profile.selectedTeam2));
+
+        // The host's part: the picks the menu saved are written out as when the app is left, so the
+        // next run's picker restores them.
+        GameEngineSingleton<GameEngineStorage>.Instance.Save();
     }
 
     static void PrintSeasons(MenuGameModeQuickGame menu) {
         Console.WriteLine("Seasons:");
         foreach (Transform node in menu.panelSeasonNodesLeft) {
             SeasonDefinition season = node.GetComponent<PanelSeasonSmallPreviewNode>().seasonDefinition;
-            List<string> teams = season.teams.ConvertAll(x => TeamText(x));
+            // In the order the picker shows them.
+            List<TeamDefinition> sorted = new List<TeamDefinition>(season.teams);
+            sorted.Sort((x, y) => string.Compare(x.nameTeam, y.nameTeam));
+            List<string> teams = sorted.ConvertAll(x => TeamText(x));
             Console.WriteLine("  " + season.seasonName + ": " + string.Join(", ", teams));
         }
     }
@@ -197,7 +208,7 @@ public static class MenuScene {
             foreach (Transform node in seasonNodes) {
                 SeasonDefinition season = node.GetComponent<PanelSeasonSmallPreviewNode>().seasonDefinition;
                 if (season == selected) from = node.GetSiblingIndex();
-                if (Matches(season.seasonName, seasonText) || Matches(season.name, seasonText)) to = node.GetSiblingIndex();
+                if (to < 0 && (season.seasonName.StartsWith(seasonText, StringComparison.OrdinalIgnoreCase) || Matches(season.name, seasonText))) to = node.GetSiblingIndex();
             }
             if (to < 0) {
                 Console.WriteLine("menu: no season '" + seasonText + "' on the " + side);

@@ -49,7 +49,7 @@ public static class Program
         }
 
         Game game = MatchScene.Build();
-        Match match = new Match(game, pp);
+        Match match = new Match(game, pp, options.seed);
         int cap = options.frames > 0 ? options.frames : match.DefaultFrameCap();
         Console.WriteLine("== " + pp.selectedGameModeDefinition.name + ": " + pp.selectedTeam1.nameTeam + " vs " + pp.selectedTeam2.nameTeam
             + ", level " + pp.level + ", time " + pp.time + ", " + (pp.demo ? "demo" : pp.players + " player(s)") + ", seed " + options.seed + " ==");
@@ -60,6 +60,7 @@ public static class Program
             Host.Step(FRAME);
             match.Watch();
             match.AnswerDialogs();
+            match.frame++;
         }
         match.PrintEnd(frame, cap);
         return 0;
@@ -154,6 +155,7 @@ public static class Program
         Stick[] sticks;
         Ball ball;
         public bool finished;
+        public int frame;
         int afterEnd = -1;
 
         // Last seen state.
@@ -165,12 +167,17 @@ public static class Program
         readonly int[] pressFrames = new int[4];
         readonly string[] pressButton = new string[4];
         readonly int[] releaseWait = new int[4];
+        // Penalties: each pad aims (taker) or dives (keeper) to one side, chosen once per kick.
+        readonly System.Random aimRandom;
+        readonly float[] aim = new float[4];
+        int aimKick = -1;
 
-        public Match(Game game, PlayerProfile pp)
+        public Match(Game game, PlayerProfile pp, int seed)
         {
             this.game = game;
             this.pp = pp;
             mode = pp.selectedGameModeDefinition.gameMode;
+            aimRandom = new System.Random(seed);
         }
 
         public int DefaultFrameCap()
@@ -189,6 +196,11 @@ public static class Program
 
         string Clock()
         {
+            if (mode == GameMode.Tutorial)
+            {
+                // The tutorial's clock stands still; the time played is shown instead.
+                return "[" + (frame / 3600).ToString("00") + ":" + (frame / 60 % 60).ToString("00") + "]";
+            }
             int minutes = (int)(Game.time / 3600.0f);
             int seconds = (int)(Game.time % 3600.0f / 60.0f);
             return "[" + minutes.ToString("00") + ":" + seconds.ToString("00") + "]";
@@ -240,8 +252,7 @@ public static class Program
                 if (game.period == 2) Print("Second half, ends changed: " + Name(1) + " attacks " + (AttackDir(1) > 0 ? "right" : "left"));
                 else if (game.period == 3) Print("Extra time, ends changed: " + Name(1) + " attacks " + (AttackDir(1) > 0 ? "right" : "left"));
                 else if (game.period == 4) Print("Extra time second half, ends changed: " + Name(1) + " attacks " + (AttackDir(1) > 0 ? "right" : "left"));
-                else if (game.period == 5 && shootout == 0 && game.shootout != 0 || game.period == 5 && mode == GameMode.Shootout) Print("Penalty shoot-out");
-                period = game.period;
+                else if (game.period == 5) Print("Penalty shoot-out");
             }
             if (game.kickoff != 0 && kickoff == 0) Print("Kick-off " + Name(game.kickoff) + " (" + Score() + ")");
             if (game.goal != 0 && goal == 0 && game.shootout == 0) Print("GOAL " + Name(game.goal) + "! " + Score());
@@ -251,7 +262,7 @@ public static class Program
             if (game.throwin == (int)Game.Out.ThrowinDone && throwin != (int)Game.Out.ThrowinDone && throwin != 0) Print("Throw-in taken");
             if (game.foul != 0 && foul == 0) Print("Foul by " + Name(game.foul) + " in the box");
             if (game.penalty != 0 && penalty == 0 && game.shootout == 0 && mode != GameMode.Shootout) Print("Penalty for " + Name(game.penalty));
-            if (game.penalty == 0 && penalty != 0 && game.shootout == 0 && game.goal == 0 && goal == 0 && end == 0) Print("Penalty not scored");
+            if (game.penalty == 0 && penalty != 0 && game.shootout == 0 && shootout == 0 && mode != GameMode.Shootout && game.goal == 0 && goal == 0 && end == 0) Print("Penalty not scored");
             if (game.end != 0 && end == 0)
             {
                 if (game.endMatch != 0) Print("FINAL WHISTLE " + Score());
@@ -361,6 +372,12 @@ public static class Program
             {
                 return;
             }
+            int kick = game.penalty != 0 ? game.shootout * 3 + game.penalty : -1;
+            if (kick != aimKick)
+            {
+                aimKick = kick;
+                for (int i = 0; i < aim.Length; i++) aim[i] = aimRandom.Next(3) - 1;
+            }
             for (int i = 0; i < pp.players && i < 4; i++)
             {
                 Player player = ReInput.players.GetPlayer(i);
@@ -369,7 +386,16 @@ public static class Program
                 if (ctrl >= 0 && ball != null)
                 {
                     Stick s = sticks[ctrl];
-                    if (game.hasBall == ctrl)
+                    if (game.penalty != 0)
+                    {
+                        // The taker aims left, centre or right and shoots; the keeper dives that way.
+                        axis = new Vector2(game.hasBall == ctrl ? AttackDir((int)s.team) * 0.5f : 0.0f, aim[i] * 0.8f);
+                        if (game.hasBall == ctrl && game.penaltyStep == 1 && pressFrames[i] == 0 && releaseWait[i] == 0)
+                        {
+                            Press(i, "Button2", 20);
+                        }
+                    }
+                    else if (game.hasBall == ctrl)
                     {
                         int dir = AttackDir((int)s.team);
                         Vector2 toGoal = new Vector2(dir * Game.HALFX - s.pos3d.x, -s.pos3d.z);

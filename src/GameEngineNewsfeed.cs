@@ -73,7 +73,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 
         Debug.Log("下载图片？？？？----------");
         Debug.Log("GameEngineNewsfeed: Saving downloaded image " + filename + " to " + filepath);
-        return null;
+        return tex;
     }
     IEnumerator DownloadLandscapeNewsfeedImage(GameEngineNewsfeedFeed feed)
     {

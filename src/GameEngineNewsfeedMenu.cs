@@ -148,7 +148,6 @@ public class GameEngineNewsfeedMenu : MonoBehaviour
         // The menu stays open: Update enables and fades in the close button, and OnCloseClicked
         // closes it.
         this.buttonCloseButton.interactable = false;
-        Close();
     }
 
     public void OnScreenPropertiesChanged()

@@ -103,16 +103,21 @@ public class Hud : MonoBehaviour {
 			&& GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.recordingSupported
 			&& Game.recorder.frameCount > 0) {
 			replayDone = true;
-			StartCoroutine(Replay());
+			ShowReplay();
 		}
 	}
 
 	/// <summary>
 	/// Plays the recorded frames; Game.OnPlayback saves the live state before and restores it after.
 	/// </summary>
+	public void ShowReplay() {
+		StartCoroutine(Replay());
+	}
+
 	IEnumerator Replay() {
 		Recorder recorder = Game.recorder;
-		Debug.Log("[Hud] Replay: " + recorder.frameCount + " frames, " + recorder.recordedSeconds.ToString("0.0") + " s");
+		Debug.Log("[Hud] Replay: " + recorder.frameCount + " frames, " + recorder.recordedSeconds.ToString("0.0") + " s, match clock "
+			+ ClockText(recorder.GetFrameTime(0)) + " to " + ClockText(recorder.GetFrameTime(recorder.frameCount - 1)));
 		if (replayLabel != null) replayLabel.SetActive(true);
 		game.OnPlayback(true);
 		recorder.StartPlayback();
@@ -121,7 +126,14 @@ public class Hud : MonoBehaviour {
 		}
 		game.OnPlayback(false);
 		if (replayLabel != null) replayLabel.SetActive(false);
-		Debug.Log("[Hud] Replay end");
+		Debug.Log("[Hud] Replay end, back to live play");
+	}
+
+	/// <summary>
+	/// The match clock (Game.time counts 60 units a game second) as minutes:seconds.
+	/// </summary>
+	private string ClockText(float time) {
+		return ((int)(time / 3600.0f)).ToString("00") + ":" + ((int)(time % 3600.0f / 60.0f)).ToString("00");
 	}
 
 	private MenuManager GetMenuManager() {
@@ -146,13 +158,13 @@ public class Hud : MonoBehaviour {
 		dialog.labelText.text = text;
 		dialog.labelButtonLeft.text = "OK";
 		dialog.onLeftButton = OnTutorDialogOk;
-		Debug.Log("[Hud] Tutor: " + title + " - " + text.Replace("\n", " "));
 		GetMenuManager().ShowMenu(dialog);
+		Debug.Log("[Hud] Tutor: " + title + " - " + text.Replace("\n", " ") + (Game.IsPause() ? " (match paused)" : string.Empty));
 	}
 
 	private void OnTutorDialogOk() {
-		Debug.Log("[Hud] Tutor: OK");
 		Game.SetPause(false);
+		Debug.Log("[Hud] Tutor: OK, match resumed");
 	}
 
 	/// <summary>

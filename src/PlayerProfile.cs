@@ -47,7 +47,7 @@ public class PlayerProfile : GameEngineSingleton<PlayerProfile>
         partyPlayer.goalsOtherRound = plist.getInt("PartyPlayer_GoalsOtherRound", 0);
         partyPlayer.goalsOtherTotal = plist.getInt("PartyPlayer_GoalsOtherTotal", 0);
 
-        
+        GameEngineStorage.beforeSave += OnBeforeSave;
     }
 
     void OnDestroy()

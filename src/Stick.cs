@@ -377,6 +377,7 @@ public class Stick : MonoBehaviour
                 ragdollLocalPositions[i] = parts[i].transform.localPosition;
                 ragdollLocalRotations[i] = parts[i].transform.localRotation;
                 parts[i].isKinematic = false;
+                SetPartCollider(parts[i], true);
             }
         }
         else
@@ -384,12 +385,23 @@ public class Stick : MonoBehaviour
             for (int i = 0; i < parts.Length; i++)
             {
                 parts[i].isKinematic = true;
+                parts[i].velocity = Vector3.zero;
+                SetPartCollider(parts[i], false);
                 if (ragdollLocalPositions != null && i < ragdollLocalPositions.Length)
                 {
                     parts[i].transform.localPosition = ragdollLocalPositions[i];
                     parts[i].transform.localRotation = ragdollLocalRotations[i];
                 }
             }
+        }
+    }
+
+    static void SetPartCollider(Rigidbody part, bool enabled)
+    {
+        Collider collider = part.GetComponent<Collider>();
+        if (collider != null)
+        {
+            collider.enabled = enabled;
         }
     }
 

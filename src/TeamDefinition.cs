@@ -73,6 +73,6 @@ public class TeamDefinition : ScriptableObject
     public void IncWatchedVideos()
     {
         GameEngineSingleton<GameEngineStorage>.Instance.plist.setInt(watchedVideosKey, watchedVideos + 1);
-        
+        GameEngineSingleton<GameEngineStorage>.Instance.Save();
     }
 }

@@ -117,4 +117,19 @@ public class ProfileTests
         Assert.Equal(0, pp.partyPlayer.goalsOtherRound);
         Assert.Equal(1, pp.partyPlayer.goalsOtherTotal);
     }
+
+    [Fact]
+    public void WinsAddUpOnTheLeaderboardAndUnlockTheFirstWin()
+    {
+        PlayerProfile pp = Start();
+        SeasonManager sm = GameEngineSingleton<SeasonManager>.Instance;
+        sm.submitScoreAndAchievement(pp.GetTeamByUniqueId(0), pp.GetTeamByUniqueId(1), 2, 0);
+        long first = Social.scores[0].score;
+        pp = Reload();
+        sm = GameEngineSingleton<SeasonManager>.Instance;
+        sm.submitScoreAndAchievement(pp.GetTeamByUniqueId(0), pp.GetTeamByUniqueId(1), 2, 3);
+        Assert.Equal(Defs.leaderboardWorldRankings, Social.scores[0].board);
+        Assert.Equal(first * 5, Social.scores[0].score);
+        Assert.Equal(100.0, Social.achievements[Defs.achievementFirstWin]);
+    }
 }

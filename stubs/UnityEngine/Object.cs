@@ -162,7 +162,7 @@ namespace UnityEngine
                 bool engine = IsEngineType(t);
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (engine ? f.IsNotSerialized : !Serialized(f)) continue;
+                    if (engine ? (f.Attributes & FieldAttributes.NotSerialized) != 0 : !Serialized(f)) continue;
                     if (engine && f.DeclaringType == typeof(Behaviour) && f.Name != "enabledValue") continue;
                     if (engine && f.DeclaringType == typeof(MonoBehaviour)) continue;
                     object v = CopyValue(f.GetValue(from), map, engine);
@@ -173,7 +173,7 @@ namespace UnityEngine
 
         static bool Serialized(FieldInfo f)
         {
-            if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+            if (f.IsInitOnly || f.IsLiteral || (f.Attributes & FieldAttributes.NotSerialized) != 0) return false;
             if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
