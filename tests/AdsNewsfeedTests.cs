@@ -116,8 +116,9 @@ public class AdsNewsfeedTests
 
     static void StepFor(GameEngineNewsfeedMenu menu, float time)
     {
-        while (menu.time < time)
+        for (int i = 0; i < 200 && menu != null && menu.time < time; i++)
             Host.Step(0.05f);
+        Assert.True(menu != null && menu.time >= time);
     }
 
     [Fact]
@@ -149,6 +150,7 @@ public class AdsNewsfeedTests
             Assert.Equal(1, server.requests);
             Assert.Contains(GoogleAnalyticsV4.loggedEvents, e => e.GetEventCategory() == "Newsfeed Image Cached");
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameEngineNewsfeedMenu>());
+            Assert.Empty(Host.exceptions);
         }
     }
 
@@ -183,6 +185,7 @@ public class AdsNewsfeedTests
         Assert.InRange((next - DateTime.Now).TotalSeconds, 3500, 3601);
         GameEngine.Instance.location = "Menu";
         Assert.Null(UnityEngine.Object.FindObjectOfType<GameEngineNewsfeedMenu>());
+        Assert.Empty(Host.exceptions);
     }
 
     [Fact]
@@ -274,5 +277,8 @@ public class AdsNewsfeedTests
             "Purchase Success|coins||0", "Purchase Failed|Purchase Failed|Unknown|0" },
             GoogleAnalyticsV4.loggedEvents.Select(e => e.GetEventCategory() + "|" + e.GetEventAction() + "|" + e.GetEventLabel() + "|" + e.GetEventValue()));
         Assert.Equal(GameEngine.buildConfiguration.googleAnalyticsTrackingID, UnityEngine.Object.FindObjectOfType<GoogleAnalyticsV4>().otherTrackingCode);
+        Assert.Equal(new[] { "E0", "E1", "E2", "E3", "E4", "E5", "Purchase Success", "Purchase Failed" },
+            UnityEngine.Analytics.Analytics.customEvents.Select(e => e.name));
+        Assert.Equal("coins|Unknown|42", string.Join("|", UnityEngine.Analytics.Analytics.customEvents[7].data.Values));
     }
 }
