@@ -20,6 +20,8 @@ public static class MenuScene {
     /// inactive, as menus do until MenuManager shows them.
     /// </summary>
     public static MenuGameModeQuickGame Build() {
+        // The app's services (storage, app config, ads) are up before the first menu, as at app start.
+        GameEngineSingleton<GameEngine>.Initialize();
         // The menus are children of the MenuManager, where the Hud looks for the menu to return to.
         Transform menus = new GameObject("MenuManager", typeof(MenuManager)).transform;
         new GameObject("EventSystem", typeof(EventSystem));

@@ -190,9 +190,4 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         plist.setBool(TrophyKey(gameMode, team, trophy), true);
         GameEngineSingleton<GameEngineStorage>.Instance.Save();
     }
-
-    public bool hasTrophy(GameModeDefinition gameMode, TeamDefinition team, Trophy trophy)
-    {
-        return plist.getBool(TrophyKey(gameMode, team, trophy), false);
-    }
 }

@@ -186,7 +186,7 @@ public class MatchTests
         Stick[] sticks = Sticks();
         Ball ball = GameObject.Find("Ball").GetComponent<Ball>();
         Player pad = ReInput.players.GetPlayer(0);
-        Assert.Equal(1, Array.FindAll(sticks, s => s.active).Length);
+        Assert.Single(Array.FindAll(sticks, s => s.active));
         Assert.True(sticks[9].active);
         int held = 0;
         // The test plays the pad: to the ball, then a shot (button 2 held and released).

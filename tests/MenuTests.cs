@@ -1,3 +1,4 @@
+using Heyzap;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +15,7 @@ public class MenuTests
         Host.Reset();
         string dir = Path.Combine(Path.GetTempPath(), "menutests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+        ServicePrefabs.Register();
     }
 
     // The picker scene of the runner, opened from the game-mode select menu as the game does.
@@ -107,8 +109,13 @@ public class MenuTests
         Assert.False(menu.menuGameSettings.gameObject.activeSelf);
         Assert.Null(profile.selectedTeam2);
 
-        // Three finished rewarded videos (what the ad adapter reports) unlock the team.
-        for (int i = 0; i < 3; i++) menu.OnRewardedInterstitialCompleteRight();
+        // Three rewarded videos watched to the end from the team's watch-video button unlock it.
+        for (int i = 0; i < 3; i++)
+        {
+            HZIncentivizedAd.MakeAvailable();
+            Submit(locked.buttonWatchVideo.gameObject);
+            HZIncentivizedAd.Complete();
+        }
         Assert.False(locked.panelWatchVideo.activeSelf);
         Assert.True(menu.buttonNext.interactable);
 

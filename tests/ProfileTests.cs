@@ -107,11 +107,10 @@ public class ProfileTests
         GameEngineSingleton<GameEngineStorage>.Instance.Save();
 
         pp = Reload();
-        SeasonManager sm = GameEngineSingleton<SeasonManager>.Instance;
-        quickGame = pp.gameModeDefinitions.Find(x => x.name == "QuickGame");
-        Assert.True(sm.hasTrophy(quickGame, pp.GetTeamByUniqueId(3), SeasonManager.Trophy.Champion));
-        Assert.False(sm.hasTrophy(quickGame, pp.GetTeamByUniqueId(3), SeasonManager.Trophy.Cup));
-        Assert.False(sm.hasTrophy(pp.gameModeDefinitions.Find(x => x.name == "Space"), pp.GetTeamByUniqueId(3), SeasonManager.Trophy.Champion));
+        GameEnginePropertyList plist = GameEngineSingleton<GameEngineStorage>.Instance.plist;
+        Assert.True(plist.getBool("Trophy_QuickGame_3_Champion", false));
+        Assert.False(plist.getBool("Trophy_QuickGame_3_Cup", false));
+        Assert.False(plist.getBool("Trophy_Space_3_Champion", false));
         Assert.Equal(2, pp.partyPlayer.goalsSelfRound);
         Assert.Equal(2, pp.partyPlayer.goalsSelfTotal);
         Assert.Equal(0, pp.partyPlayer.goalsOtherRound);
