@@ -39,12 +39,7 @@ public class AdsNewsfeedTests
 
     static string Begin(string dir = null)
     {
-        Host.Reset();
-        ServicePrefabs.Register();
-        if (dir == null)
-            dir = Path.Combine(Path.GetTempPath(), "adsnewsfeed-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        return dir;
+        return TestScene.Fresh(dir);
     }
 
     // Brings up the services, gives the app config its test content and lets its Start raise

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -7,13 +5,7 @@ public class BallTests
 {
     static Ball BallInTheMatchScene()
     {
-        Host.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "balltests-" + Guid.NewGuid()));
-        ServicePrefabs.Register();
-        PlayerProfile pp = GameEngineSingleton<PlayerProfile>.Instance;
-        pp.selectedGameModeDefinition = Resources.Load<GameModeDefinition>("GameModes/QuickGame");
-        pp.demo = true;
-        MatchScene.Build();
+        TestScene.StartMatch("QuickGame", 0);
         Host.Step(Time.fixedDeltaTime);
         Ball ball = GameObject.Find("Ball").GetComponent<Ball>();
         ball.reset(20.0f, 5.0f, 20.0f);

@@ -12,21 +12,7 @@ public class HudRecorderTests
 
     static Game StartMatch(string gameMode, int players)
     {
-        Host.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "hudtests-" + Guid.NewGuid()));
-        ServicePrefabs.Register();
-        UnityEngine.Random.InitState(1);
-        PlayerProfile pp = GameEngineSingleton<PlayerProfile>.Instance;
-        pp.selectedGameModeDefinition = Resources.Load<GameModeDefinition>("GameModes/" + gameMode);
-        pp.selectedTeam1 = Resources.Load<TeamDefinition>("Teams/Team00");
-        pp.selectedTeam2 = Resources.Load<TeamDefinition>("Teams/Team01");
-        pp.level = 1;
-        pp.time = 4;
-        pp.demo = players == 0;
-        pp.players = players;
-        for (int i = 0; i < pp.playersTeam.Length; i++) pp.playersTeam[i] = i < players ? Game.Team.Team1 : Game.Team.NotSet;
-        pp.returnToMenuAfterGame = "MenuGameModeQuickGame";
-        return MatchScene.Build();
+        return TestScene.StartMatch(gameMode, players);
     }
 
     static void Press(Button button)

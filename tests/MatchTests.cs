@@ -12,26 +12,12 @@ public class MatchTests
 
     static void Fresh()
     {
-        Host.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "matchtests-" + Guid.NewGuid()));
-        ServicePrefabs.Register();
-        UnityEngine.Random.InitState(1);
+        TestScene.Fresh();
     }
 
     static Game StartMatch(string gameMode, int players)
     {
-        Fresh();
-        PlayerProfile pp = GameEngineSingleton<PlayerProfile>.Instance;
-        pp.selectedGameModeDefinition = Resources.Load<GameModeDefinition>("GameModes/" + gameMode);
-        pp.selectedTeam1 = pp.GetTeamByUniqueId(0);
-        pp.selectedTeam2 = pp.GetTeamByUniqueId(1);
-        pp.level = 1;
-        pp.time = 4;
-        pp.demo = players == 0;
-        pp.players = players;
-        for (int i = 0; i < pp.playersTeam.Length; i++) pp.playersTeam[i] = i < players ? Game.Team.Team1 : Game.Team.NotSet;
-        pp.returnToMenuAfterGame = "MenuGameModeQuickGame";
-        Game game = MatchScene.Build();
+        Game game = TestScene.StartMatch(gameMode, players);
         Host.Step(FRAME);
         return game;
     }

@@ -12,10 +12,7 @@ public class MenuTests
 {
     static void Fresh()
     {
-        Host.Reset();
-        string dir = Path.Combine(Path.GetTempPath(), "menutests-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        ServicePrefabs.Register();
+        TestScene.Fresh();
     }
 
     // The picker scene of the runner, opened from the game-mode select menu as the game does.

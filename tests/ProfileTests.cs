@@ -7,9 +7,7 @@ public class ProfileTests
 {
     static PlayerProfile Start()
     {
-        Host.Reset();
-        string dir = Path.Combine(Path.GetTempPath(), "profile-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+        TestScene.Fresh();
         return GameEngineSingleton<PlayerProfile>.Instance;
     }
 

@@ -11,12 +11,7 @@ public class ServicesTests
 {
     static string Begin(string dir = null)
     {
-        Host.Reset();
-        ServicePrefabs.Register();
-        if (dir == null)
-            dir = Path.Combine(Path.GetTempPath(), "services-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        return dir;
+        return TestScene.Fresh(dir);
     }
 
     // As Game.Start does; the app config raises its event at its Start, in the first frame.
