@@ -118,13 +118,6 @@ namespace Heyzap
         public static void Fetch() { ad.Fetch(); }
         public static bool IsAvailable() { return ad.IsAvailable(); }
         public static void Show() { ad.Show(); }
-
-        /// <summary>Stand-in only: one video is ready to show.</summary>
-        public static void MakeAvailable() { ad.MakeAvailable(); }
-        /// <summary>Stand-in only: the video on screen ends and is closed.</summary>
-        public static void Dismiss() { ad.Close(null); }
-        /// <summary>Stand-in only: a video is on screen.</summary>
-        public static bool IsShowing() { return ad.showing; }
     }
 
     public static class HZIncentivizedAd
@@ -148,8 +141,6 @@ namespace Heyzap
         public static void Complete() { ad.Close("complete"); }
         /// <summary>Stand-in only: the player closes the video early ("incomplete", then "hide").</summary>
         public static void Dismiss() { ad.Close("incomplete"); }
-        /// <summary>Stand-in only: a rewarded video is on screen.</summary>
-        public static bool IsShowing() { return ad.showing; }
     }
 
     public class HZBannerShowOptions

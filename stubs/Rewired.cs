@@ -45,7 +45,6 @@ namespace Rewired
             Host.resetting += () => { playerHelper.Clear(); ControllerDisconnectedEvent = null; };
         }
 
-        public static bool isReady { get { return true; } }
         public static PlayerHelper players { get { return playerHelper; } }
 
         public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
@@ -61,8 +60,7 @@ namespace Rewired
     /// <summary>
     /// A player's input actions by name ("Horizontal", "Vertical", "Button1", ...). A value set
     /// while Time.frameCount is n is what the player reads from frame n + 1 on (the next
-    /// Host.Step), as input is sampled at the start of a frame. GetButtonDown/GetButtonUp compare
-    /// a frame's value with the previous frame's.
+    /// Host.Step), as input is sampled at the start of a frame.
     /// </summary>
     public sealed class Player
     {
@@ -72,7 +70,6 @@ namespace Rewired
         internal Player(int id) { this.id = id; }
 
         public int id { get; private set; }
-        public string name { get { return "Player" + id; } }
 
         /// <summary>Stand-in only: the axis value (-1 to 1) from the next frame on.</summary>
         public void SetAxis(string actionName, float value) { Set(actionName, Mathf.Clamp(value, -1f, 1f)); }
@@ -81,8 +78,6 @@ namespace Rewired
 
         public float GetAxis(string actionName) { return ValueAt(actionName, Time.frameCount); }
         public bool GetButton(string actionName) { return ValueAt(actionName, Time.frameCount) != 0f; }
-        public bool GetButtonDown(string actionName) { return GetButton(actionName) && ValueAt(actionName, Time.frameCount - 1) == 0f; }
-        public bool GetButtonUp(string actionName) { return !GetButton(actionName) && ValueAt(actionName, Time.frameCount - 1) != 0f; }
 
         void Set(string actionName, float value)
         {
@@ -90,8 +85,8 @@ namespace Rewired
             int frame = Time.frameCount + 1;
             if (history.Count > 0 && history[history.Count - 1].frame == frame) history.RemoveAt(history.Count - 1);
             history.Add((frame, value));
-            // Only the value that counts for the previous frame and later ones is ever read again.
-            while (history.Count > 1 && history[1].frame <= Time.frameCount - 1) history.RemoveAt(0);
+            // Only the value that counts for this frame and later ones is ever read again.
+            while (history.Count > 1 && history[1].frame <= Time.frameCount) history.RemoveAt(0);
         }
 
         float ValueAt(string actionName, int frame)

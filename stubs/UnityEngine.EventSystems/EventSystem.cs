@@ -29,7 +29,6 @@ namespace UnityEngine.EventSystems
         public GameObject currentSelectedGameObject { get { return selected; } }
 
         public void SetSelectedGameObject(GameObject selected) { this.selected = selected; }
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { this.selected = selected; }
 
         protected virtual void OnEnable() { systems.Add(this); }
         protected virtual void OnDisable() { systems.Remove(this); }

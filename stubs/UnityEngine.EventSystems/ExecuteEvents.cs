@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's UnityEngine.EventSystems.ExecuteEvents: sends an event to the handlers on one object.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -9,22 +8,8 @@ namespace UnityEngine.EventSystems
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
         static readonly EventFunction<ISubmitHandler> s_SubmitHandler = (h, d) => h.OnSubmit(d);
-        static readonly EventFunction<IPointerClickHandler> s_PointerClickHandler = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-        static readonly EventFunction<IBeginDragHandler> s_BeginDragHandler = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
-        static readonly EventFunction<IDragHandler> s_DragHandler = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
-        static readonly EventFunction<IEndDragHandler> s_EndDragHandler = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
 
         public static EventFunction<ISubmitHandler> submitHandler { get { return s_SubmitHandler; } }
-        public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return s_PointerClickHandler; } }
-        public static EventFunction<IBeginDragHandler> beginDragHandler { get { return s_BeginDragHandler; } }
-        public static EventFunction<IDragHandler> dragHandler { get { return s_DragHandler; } }
-        public static EventFunction<IEndDragHandler> endDragHandler { get { return s_EndDragHandler; } }
-
-        public static T ValidateEventData<T>(BaseEventData data) where T : class
-        {
-            if (!(data is T t)) throw new ArgumentException(string.Format("Invalid type: {0} passed to event expecting {1}", data.GetType(), typeof(T)));
-            return t;
-        }
 
         /// <summary>
         /// Calls functor on every component of target that implements T (a Behaviour only when it

@@ -6,7 +6,6 @@ using System.Reflection;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     /// <summary>A call wired as in the inspector: a target object and the name of its method.</summary>
     [Serializable]
@@ -32,9 +31,6 @@ namespace UnityEngine.Events
             if (!(call.Target is Object target)) throw new ArgumentException("A persistent listener must target a UnityEngine.Object.");
             persistentCalls.Add(new PersistentCall { target = target, methodName = call.Method.Name });
         }
-
-        public abstract void RemoveAllListeners();
-        public int GetPersistentEventCount() { return persistentCalls.Count; }
 
         internal void RunPersistent(Type[] parameterTypes, object[] args)
         {
@@ -64,8 +60,6 @@ namespace UnityEngine.Events
         [NonSerialized] readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public override void RemoveAllListeners() { listeners.Clear(); }
         /// <summary>Stand-in only: a call wired as in the inspector, kept by Instantiate (call's target must be an Object).</summary>
         public void AddPersistentListener(UnityAction call) { AddPersistent(call); }
 
@@ -73,24 +67,6 @@ namespace UnityEngine.Events
         {
             RunPersistent(Type.EmptyTypes, new object[0]);
             foreach (UnityAction call in listeners.ToArray()) call();
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        [NonSerialized] readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public override void RemoveAllListeners() { listeners.Clear(); }
-        /// <summary>Stand-in only: a call wired as in the inspector, kept by Instantiate (call's target must be an Object).</summary>
-        public void AddPersistentListener(UnityAction<T0> call) { AddPersistent(call); }
-
-        public void Invoke(T0 arg0)
-        {
-            RunPersistent(new[] { typeof(T0) }, new object[] { arg0 });
-            foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0);
         }
     }
 }

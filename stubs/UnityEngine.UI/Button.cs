@@ -1,11 +1,11 @@
-// Stand-in for the Unity engine's UnityEngine.UI.Button: a press (submit or click) runs onClick when the button is active and interactable.
+// Stand-in for the Unity engine's UnityEngine.UI.Button: a press (submit) runs onClick when the button is active and interactable.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, ISubmitHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -18,12 +18,6 @@ namespace UnityEngine.UI
         {
             if (!IsActive() || !IsInteractable()) return;
             m_OnClick.Invoke();
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            Press();
         }
 
         public virtual void OnSubmit(BaseEventData eventData)

@@ -6,17 +6,12 @@ namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
-        float lengthValue;
-
         AudioClip() { }
 
-        /// <summary>Length in seconds.</summary>
-        public float length { get { return lengthValue; } }
-
-        /// <summary>Stand-in only: a clip of that name lasting length seconds (there is no sound data).</summary>
+        /// <summary>Stand-in only: a clip of that name (there is no sound data; length is not kept).</summary>
         public static AudioClip Create(string name, float length)
         {
-            return new AudioClip { name = name, lengthValue = length };
+            return new AudioClip { name = name };
         }
     }
 
@@ -33,33 +28,23 @@ namespace UnityEngine
         [SerializeField] AudioClip m_Clip;
         [SerializeField] float m_Volume = 1f;
         [SerializeField] bool m_Loop;
-        [NonSerialized] bool playing;
-        [NonSerialized] float startAt;
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-
-        /// <summary>True from Play until Stop, or until the clip has run its length unless it loops (time as the host steps it).</summary>
-        public bool isPlaying
-        {
-            get { return playing && m_Clip != null && (m_Loop || Time.realtimeSinceStartup < startAt + m_Clip.length); }
-        }
 
         public void Play() { PlayDelayed(0f); }
 
         public void PlayDelayed(float delay)
         {
             if (m_Clip == null) return;
-            playing = true;
-            startAt = Time.realtimeSinceStartup + delay;
             played.Add(m_Clip.name);
         }
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { played.Add(clip.name); }
 
-        public void Stop() { playing = false; }
+        public void Stop() { }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayClipAtPoint(clip, position, 1f); }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { played.Add(clip.name); }

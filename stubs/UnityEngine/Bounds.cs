@@ -27,36 +27,6 @@ namespace UnityEngine
             center = min + extents;
         }
 
-        public void Encapsulate(Vector3 point)
-        {
-            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-        }
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.center - bounds.extents);
-            Encapsulate(bounds.center + bounds.extents);
-        }
-
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 amin = min, amax = max, bmin = bounds.min, bmax = bounds.max;
-            return amin.x <= bmax.x && amax.x >= bmin.x
-                && amin.y <= bmax.y && amax.y >= bmin.y
-                && amin.z <= bmax.z && amax.z >= bmin.z;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 amin = min, amax = max;
-            return point.x >= amin.x && point.x <= amax.x
-                && point.y >= amin.y && point.y <= amax.y
-                && point.z >= amin.z && point.z <= amax.z;
-        }
-
-        public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
-        public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
-
         public override bool Equals(object other) { return other is Bounds && Equals((Bounds)other); }
         public bool Equals(Bounds other) { return center.Equals(other.center) && extents.Equals(other.extents); }
         public override int GetHashCode() { return center.GetHashCode() ^ (extents.GetHashCode() << 2); }

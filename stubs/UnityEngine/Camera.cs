@@ -19,7 +19,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
-        public static float dpi { get; private set; } = 96f;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 
         static Screen()
@@ -59,26 +58,7 @@ namespace UnityEngine
             set { aspectValue = value; aspectSet = true; }
         }
 
-        public void ResetAspect() { aspectSet = false; }
-
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
-
         // The first active, enabled camera tagged "MainCamera", else the first active, enabled camera.
-        public static Camera main
-        {
-            get
-            {
-                Camera first = null;
-                foreach (Camera c in FindObjectsOfType<Camera>())
-                {
-                    if (!c.isActiveAndEnabled) continue;
-                    if (c.gameObject.tag == "MainCamera") return c;
-                    if (first == null) first = c;
-                }
-                return first;
-            }
-        }
 
         public Matrix4x4 worldToCameraMatrix
         {
@@ -108,15 +88,6 @@ namespace UnityEngine
         }
 
         // Pixels (origin bottom left) and, in z, the distance in front of the camera in world units.
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float tanY = (float)Math.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
-            float z = local.z;
-            float nx = local.x / (z * tanY * aspect);
-            float ny = local.y / (z * tanY);
-            return new Vector3((nx + 1f) * 0.5f * Screen.width, (ny + 1f) * 0.5f * Screen.height, z);
-        }
     }
 
     public static class GeometryUtility

@@ -19,7 +19,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
         public GameObject(string name, params Type[] components) : this(name, true)
         {
@@ -102,7 +101,6 @@ namespace UnityEngine
             T[] all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default(T);
         }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
@@ -125,8 +123,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             foreach (Component c in components.ToArray())
@@ -150,8 +146,6 @@ namespace UnityEngine
                 if (go.name == name && go.activeInHierarchy) return go;
             return null;
         }
-
-        public bool CompareTag(string t) { return tag == t; }
     }
 
     public class Component : Object
@@ -160,23 +154,13 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return gameObjectValue; } }
         public Transform transform { get { return gameObjectValue.transform; } }
-        public string tag { get { return gameObjectValue.tag; } set { gameObjectValue.tag = value; } }
 
         // Lets an engine component fix its per-instance state after Instantiate copied its fields.
         internal virtual void AfterClone(Component source) { }
 
         public T GetComponent<T>() { return gameObjectValue.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObjectValue.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObjectValue.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return gameObjectValue.GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return gameObjectValue.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return gameObjectValue.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return gameObjectValue.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName) { gameObjectValue.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { gameObjectValue.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObjectValue.SendMessage(methodName, value, options); }
-        public bool CompareTag(string t) { return gameObjectValue.tag == t; }
     }
 
     public class Behaviour : Component
@@ -212,28 +196,11 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
             object r = Host.Invoke(this, methodName, value);
-            return r is IEnumerator e ? Host.StartCoroutine(this, e, methodName) : null;
+            return r is IEnumerator e ? Host.StartCoroutine(this, e) : null;
         }
-        public void StopCoroutine(Coroutine routine) { Host.StopCoroutines(this, c => c == routine); }
-        public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(this, c => c.routine == routine); }
-        public void StopCoroutine(string methodName) { Host.StopCoroutines(this, c => c.methodName == methodName); }
-        public void StopAllCoroutines() { Host.StopCoroutines(this, c => true); }
-
-        public void Invoke(string methodName, float time) { Host.StartCoroutine(this, InvokeLater(methodName, time), "Invoke:" + methodName); }
-        public void CancelInvoke() { Host.StopCoroutines(this, c => c.methodName != null && c.methodName.StartsWith("Invoke:")); }
-        public void CancelInvoke(string methodName) { Host.StopCoroutines(this, c => c.methodName == "Invoke:" + methodName); }
-        public bool IsInvoking(string methodName) { return Host.HasCoroutine(this, "Invoke:" + methodName); }
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Host.Invoke(this, methodName);
-        }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -242,7 +209,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal object waitingOn;
         internal float waitUntil;
         internal bool done;
@@ -254,9 +220,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -265,30 +228,5 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
-    }
+    public class AsyncOperation : YieldInstruction { }
 }

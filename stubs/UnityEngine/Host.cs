@@ -18,8 +18,6 @@ namespace UnityEngine
         public static float fixedTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-        internal static float levelLoadTime;
     }
 
     public static class Host
@@ -27,7 +25,6 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
-        static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         static string pendingScene;
@@ -100,7 +97,7 @@ namespace UnityEngine
                     if (!(c is Behaviour b) || b.started || !b.enabledValue || b.destroyed || !b.awoken) continue;
                     b.started = true;
                     object r = Invoke(b, "Start");
-                    if (r is IEnumerator e && b is MonoBehaviour mb) StartCoroutine(mb, e, "Start");
+                    if (r is IEnumerator e && b is MonoBehaviour mb) StartCoroutine(mb, e);
                 }
             }
         }
@@ -116,8 +113,6 @@ namespace UnityEngine
                 pendingScene = null;
                 LoadScene();
                 activeScene = s;
-                Time.levelLoadTime = Time.time;
-                if (scenes.TryGetValue(s, out Action build)) build();
             }
         }
 
@@ -155,24 +150,12 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName = null)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            Coroutine c = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(c);
             Advance(c);
             return c;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> match)
-        {
-            foreach (Coroutine c in coroutines.ToArray())
-                if (c.owner == (object)owner && match(c)) { c.done = true; coroutines.Remove(c); }
-        }
-
-        internal static bool HasCoroutine(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine c in coroutines) if (c.owner == (object)owner && c.methodName == methodName && !c.done) return true;
-            return false;
         }
 
         static void Advance(Coroutine c)
@@ -257,7 +240,6 @@ namespace UnityEngine
                 if (!go.destroyed && !go.isAsset && go.transform.parentValue == null && !go.persistent) DestroyNow(go);
         }
 
-        public static void RegisterScene(string name, Action build) { scenes[name] = build; }
         internal static void QueueScene(string name) { pendingScene = name; }
 
         public static GameObject NewPrefab(string path)
@@ -269,14 +251,6 @@ namespace UnityEngine
             return go;
         }
 
-        public static GameObject MakePrefab(GameObject go, string path = null)
-        {
-            if (go.transform.parentValue != null) go.transform.SetParentInternal(null, false);
-            Transform.SetAsset(go.transform, true);
-            if (path != null) prefabs[path] = go;
-            return go;
-        }
-
         public static void Reset()
         {
             foreach (GameObject go in objects.ToArray())
@@ -285,13 +259,12 @@ namespace UnityEngine
             coroutines.Clear();
             pendingDestroy.Clear();
             prefabs.Clear();
-            scenes.Clear();
             pendingScene = null;
             activeScene = "";
             exceptions.Clear();
             fixedAccumulator = 0;
             Time.deltaTime = Time.unscaledDeltaTime = 0;
-            Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Time.fixedTime = Time.levelLoadTime = 0;
+            Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Time.fixedTime = 0;
             Time.timeScale = 1f;
             Time.fixedDeltaTime = 0.02f;
             Time.frameCount = 0;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's physics: Rigidbody, Collider, BoxCollider, Collision, ContactPoint, ForceMode, Physics (boxes).
+// Stand-in for the Unity engine's physics: Rigidbody, Collider, BoxCollider, Collision, ForceMode, Physics (boxes).
 using System;
 using System.Collections.Generic;
 
@@ -17,7 +17,6 @@ namespace UnityEngine
         // Runtime state: a copy made by Instantiate starts at rest, as in Unity.
         [NonSerialized] Vector3 velocityValue;
         [NonSerialized] Vector3 angularVelocityValue;
-        [NonSerialized] internal Vector3 pendingAcceleration;
         [NonSerialized] internal Vector3 pendingAngularAcceleration;
 
         public float mass { get; set; } = 1f;
@@ -32,25 +31,7 @@ namespace UnityEngine
         public Vector3 velocity { get { return velocityValue; } set { velocityValue = value; } }
         public Vector3 angularVelocity { get { return angularVelocityValue; } set { angularVelocityValue = value; } }
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-
-        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            switch (mode)
-            {
-                case ForceMode.Force: pendingAcceleration += force / mass; break;
-                case ForceMode.Acceleration: pendingAcceleration += force; break;
-                case ForceMode.Impulse: velocityValue += force / mass; break;
-                case ForceMode.VelocityChange: velocityValue += force; break;
-            }
-        }
-        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
-        public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
-
         // The body's inertia is taken as its mass on every axis.
-        public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
         public void AddTorque(Vector3 torque, ForceMode mode)
         {
             switch (mode)
@@ -62,7 +43,6 @@ namespace UnityEngine
             }
             ClampSpin();
         }
-        public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z), ForceMode.Force); }
         public void AddTorque(float x, float y, float z, ForceMode mode) { AddTorque(new Vector3(x, y, z), mode); }
 
         internal void ClampSpin()
@@ -120,37 +100,13 @@ namespace UnityEngine
         }
     }
 
-    public struct ContactPoint
-    {
-        internal Vector3 m_Point;
-        internal Vector3 m_Normal;
-        internal Collider m_ThisCollider;
-        internal Collider m_OtherCollider;
-        internal float m_Separation;
-
-        public Vector3 point { get { return m_Point; } }
-        public Vector3 normal { get { return m_Normal; } }
-        public Collider thisCollider { get { return m_ThisCollider; } }
-        public Collider otherCollider { get { return m_OtherCollider; } }
-        public float separation { get { return m_Separation; } }
-    }
-
     // What one side is told about the other side of a contact.
     public class Collision
     {
         internal Collider m_Collider;
         internal Rigidbody m_Rigidbody;
-        internal Vector3 m_RelativeVelocity;
-        internal ContactPoint[] m_Contacts;
 
-        public Collider collider { get { return m_Collider; } }
-        public Rigidbody rigidbody { get { return m_Rigidbody; } }
-        public Transform transform { get { return m_Rigidbody != null ? m_Rigidbody.transform : m_Collider.transform; } }
         public GameObject gameObject { get { return m_Rigidbody != null ? m_Rigidbody.gameObject : m_Collider.gameObject; } }
-        public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
-        public ContactPoint[] contacts { get { return m_Contacts; } }
-        public int contactCount { get { return m_Contacts.Length; } }
-        public ContactPoint GetContact(int index) { return m_Contacts[index]; }
     }
 
     public static class Physics
@@ -187,17 +143,16 @@ namespace UnityEngine
             colliders.RemoveAll(c => c.destroyed);
             List<Collider> live = colliders.FindAll(c => c.Live);
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
-            List<(Collider, Collider, Rigidbody, Rigidbody, Vector3, Vector3, Vector3)> entered = new List<(Collider, Collider, Rigidbody, Rigidbody, Vector3, Vector3, Vector3)>();
+            List<(Collider, Collider, Rigidbody, Rigidbody)> entered = new List<(Collider, Collider, Rigidbody, Rigidbody)>();
 
             foreach (Rigidbody body in bodies.ToArray())
             {
                 if (body.destroyed || body.isKinematic || !body.gameObject.activeInHierarchy) continue;
 
-                Vector3 v = body.velocity + body.pendingAcceleration * dt;
+                Vector3 v = body.velocity;
                 if (body.useGravity) v += gravity * dt;
                 v *= Math.Max(0f, 1f - body.drag * dt);
                 body.velocity = v;
-                body.pendingAcceleration = Vector3.zero;
 
                 body.angularVelocity = (body.angularVelocity + body.pendingAngularAcceleration * dt) * Math.Max(0f, 1f - body.angularDrag * dt);
                 body.pendingAngularAcceleration = Vector3.zero;
@@ -226,22 +181,20 @@ namespace UnityEngine
             }
             contacts = now;
 
-            foreach (var (a, b, ra, rb, point, normal, relative) in entered)
+            foreach (var (a, b, ra, rb) in entered)
             {
-                Send(a, b, rb, point, normal, relative);
-                Send(b, a, ra, point, Vector3.zero - normal, relative);
+                Send(a, b, rb);
+                Send(b, a, ra);
             }
         }
 
-        static void Send(Collider self, Collider other, Rigidbody otherBody, Vector3 point, Vector3 normal, Vector3 relative)
+        static void Send(Collider self, Collider other, Rigidbody otherBody)
         {
             if (self.destroyed || other.destroyed) return;
             Collision collision = new Collision
             {
                 m_Collider = other,
-                m_Rigidbody = otherBody,
-                m_RelativeVelocity = relative,
-                m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = normal, m_ThisCollider = self, m_OtherCollider = other } }
+                m_Rigidbody = otherBody
             };
             Rigidbody selfBody = self.attachedRigidbody;
             GameObject target = selfBody != null ? selfBody.gameObject : self.gameObject;
@@ -261,7 +214,7 @@ namespace UnityEngine
         }
 
         static void Touch(Rigidbody body, Collider mine, List<Collider> live, HashSet<(Collider, Collider)> now,
-            List<(Collider, Collider, Rigidbody, Rigidbody, Vector3, Vector3, Vector3)> entered)
+            List<(Collider, Collider, Rigidbody, Rigidbody)> entered)
         {
             foreach (Collider other in live)
             {
@@ -310,13 +263,7 @@ namespace UnityEngine
                     if (invB > 0f) otherBody.velocity -= normal * (j * invB);
                 }
 
-                if (!known)
-                {
-                    Bounds na = mine.bounds;
-                    // The middle of the touching faces (the boxes were just pushed apart).
-                    Vector3 point = (Vector3.Max(na.min, bmin) + Vector3.Min(na.max, bmax)) * 0.5f;
-                    entered.Add((mine, other, body, otherBody, point, normal, relative));
-                }
+                if (!known) entered.Add((mine, other, body, otherBody));
             }
         }
 
@@ -329,12 +276,6 @@ namespace UnityEngine
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo, Mathf.Infinity); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance); }
-        public static bool Raycast(Ray ray) { return Raycast(ray.origin, ray.direction, out RaycastHit _, Mathf.Infinity); }
-        public static bool Raycast(Ray ray, float maxDistance) { return Raycast(ray.origin, ray.direction, out RaycastHit _, maxDistance); }
-        public static bool Raycast(Vector3 origin, Vector3 direction) { return Raycast(origin, direction, out RaycastHit _, Mathf.Infinity); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return Raycast(origin, direction, out RaycastHit _, maxDistance); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, Mathf.Infinity); }
 
         // The nearest enabled, active collider whose world box the ray enters (slab method); a ray that
         // starts inside a box does not hit it, as in Unity.

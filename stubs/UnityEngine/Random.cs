@@ -32,26 +32,5 @@ namespace UnityEngine
             if (maxExclusive < minInclusive) return rng.Next(maxExclusive + 1, minInclusive + 1);
             return rng.Next(minInclusive, maxExclusive);
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = (float)(rng.NextDouble() * Math.PI * 2.0);
-                float radius = (float)Math.Sqrt(rng.NextDouble());
-                return new Vector2((float)Math.Cos(angle) * radius, (float)Math.Sin(angle) * radius);
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = (float)(rng.NextDouble() * 2.0 - 1.0);
-                float angle = (float)(rng.NextDouble() * Math.PI * 2.0);
-                float r = (float)Math.Sqrt(1.0 - z * z);
-                return new Vector3(r * (float)Math.Cos(angle), r * (float)Math.Sin(angle), z);
-            }
-        }
     }
 }

@@ -14,11 +14,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text { get { return Encoding.UTF8.GetString(data); } }
-        public byte[] bytes { get { return data; } }
     }
 
     public static class Resources
@@ -30,7 +27,6 @@ namespace UnityEngine
         internal static void ClearCache() { cache.Clear(); }
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static Object Load(string path, Type type)
         {
@@ -97,14 +93,6 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-        public static object FromJson(string json, Type type)
-        {
-            object o = typeof(Object).IsAssignableFrom(type) ? Activator.CreateInstance(type, true) : Activator.CreateInstance(type);
-            FromJsonOverwrite(json, o);
-            return o;
-        }
-
         public static void FromJsonOverwrite(string json, object target)
         {
             using (JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
@@ -157,30 +145,6 @@ namespace UnityEngine
             }
             Fill(o, v);
             return o;
-        }
-
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            return JsonSerializer.Serialize(Write(obj), new JsonSerializerOptions { WriteIndented = prettyPrint });
-        }
-
-        static object Write(object v)
-        {
-            if (v == null) return null;
-            if (v is Object o) return o.name;
-            if (v is string || v is bool || v.GetType().IsPrimitive || v is decimal) return v;
-            if (v is Enum) return Convert.ToInt64(v);
-            if (v is IList l)
-            {
-                List<object> list = new List<object>();
-                foreach (object x in l) list.Add(Write(x));
-                return list;
-            }
-            Dictionary<string, object> d = new Dictionary<string, object>();
-            IEnumerable<FieldInfo> fields = v.GetType().IsValueType ? v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public) : Fields(v.GetType());
-            foreach (FieldInfo f in fields) d[f.Name] = Write(f.GetValue(v));
-            return d;
         }
     }
 }

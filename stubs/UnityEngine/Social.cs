@@ -1,39 +1,11 @@
-// Stand-in for the Unity engine's Social (achievements and leaderboards of the platform) and QualitySettings: they record and print what they are given.
+// Stand-in for the Unity engine's Social (achievements and leaderboards of the platform), which records and prints what it is given, and QualitySettings (a fixed level).
 using System;
 using System.Collections.Generic;
-using UnityEngine.SocialPlatforms;
-
-namespace UnityEngine.SocialPlatforms
-{
-    public interface ILocalUser
-    {
-        bool authenticated { get; }
-        string userName { get; }
-        string id { get; }
-        void Authenticate(Action<bool> callback);
-    }
-}
 
 namespace UnityEngine
 {
     public static class Social
     {
-        sealed class LocalUser : ILocalUser
-        {
-            public bool authenticated { get; internal set; }
-            public string userName { get { return authenticated ? "Player" : ""; } }
-            public string id { get { return authenticated ? "0" : ""; } }
-
-            public void Authenticate(Action<bool> callback)
-            {
-                authenticated = true;
-                Debug.Log("Social: local user authenticated");
-                if (callback != null) callback(true);
-            }
-        }
-
-        static readonly LocalUser user = new LocalUser();
-
         /// <summary>Stand-in only: the last progress reported per achievement id (0 to 100). Cleared by Host.Reset.</summary>
         public static readonly Dictionary<string, double> achievements = new Dictionary<string, double>();
         /// <summary>Stand-in only: every score reported, oldest first. Cleared by Host.Reset.</summary>
@@ -41,10 +13,8 @@ namespace UnityEngine
 
         static Social()
         {
-            Host.resetting += () => { achievements.Clear(); scores.Clear(); user.authenticated = false; };
+            Host.resetting += () => { achievements.Clear(); scores.Clear(); };
         }
-
-        public static ILocalUser localUser { get { return user; } }
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
@@ -63,23 +33,7 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        static readonly string[] levelNames = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-        static int level = levelNames.Length - 1;
-
-        static QualitySettings()
-        {
-            Host.resetting += () => level = levelNames.Length - 1;
-        }
-
-        public static string[] names { get { return (string[])levelNames.Clone(); } }
-
-        public static int GetQualityLevel() { return level; }
-
-        public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges)
-        {
-            level = Mathf.Clamp(index, 0, levelNames.Length - 1);
-            Debug.Log("QualitySettings: level " + level + " (" + levelNames[level] + ")");
-        }
+        // The stand-in's levels are "Very Low", "Low", "Medium", "High", "Very High" and "Ultra"; it stays at the highest.
+        public static int GetQualityLevel() { return 5; }
     }
 }

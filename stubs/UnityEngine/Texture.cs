@@ -7,8 +7,6 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGBA32 = 4, RGB24 = 3, ARGB32 = 5 }
-
     public class Texture : Object
     {
         public virtual int width { get; protected set; }
@@ -20,7 +18,6 @@ namespace UnityEngine
         Color[] pixels;
 
         public Texture2D(int width, int height) { Reinitialize(width, height); }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
         public bool Reinitialize(int w, int h)
         {
@@ -39,7 +36,6 @@ namespace UnityEngine
         public Color[] GetPixels() { return (Color[])pixels.Clone(); }
         public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
 
         // Unity keeps the bottom row first; image files keep the top row first.
         public bool LoadImage(byte[] data)
@@ -97,7 +93,6 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect { get { return rect; } }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
         public Bounds bounds
@@ -118,7 +113,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly Task<byte[]> download;
@@ -131,7 +126,6 @@ namespace UnityEngine
             download = client.GetByteArrayAsync(url);
         }
 
-        public bool isDone { get { return download.IsCompleted; } }
         public override bool keepWaiting { get { return !download.IsCompleted; } }
         public string error
         {
@@ -144,7 +138,6 @@ namespace UnityEngine
             }
         }
         public byte[] bytes { get { return download.IsCompleted && !download.IsFaulted && !download.IsCanceled ? download.Result : new byte[0]; } }
-        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture
         {
             get
@@ -154,6 +147,5 @@ namespace UnityEngine
                 return tex;
             }
         }
-        public void Dispose() { }
     }
 }
