@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static SceneObjects;
 
 /// <summary>
 /// Builds the match's Hud in its plainest form: the Hud component on the "Hud" object, its views
@@ -81,25 +82,21 @@ public static class HudScene
 
     static GameObject NewPanel(Transform parent, string name)
     {
-        GameObject panel = new GameObject(name);
-        panel.transform.SetParent(parent, false);
+        GameObject panel = NewChild(name, parent);
         panel.SetActive(false);
         return panel;
     }
 
     static Text NewText(Transform parent, string name, string text)
     {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        Text label = go.AddComponent<Text>();
+        Text label = NewChild(name, parent).AddComponent<Text>();
         label.text = text;
         return label;
     }
 
     static Button NewButton(Transform parent, string name, string label, UnityAction onClick)
     {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
+        GameObject go = NewChild(name, parent);
         go.AddComponent<Image>();
         Button button = go.AddComponent<Button>();
         button.onClick.AddPersistentListener(onClick);

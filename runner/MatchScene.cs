@@ -94,11 +94,7 @@ public static class MatchScene
 
     static GameObject NewObject(string name, Transform parent, Vector3 localPosition)
     {
-        GameObject go = new GameObject(name);
-        if (parent != null)
-        {
-            go.transform.SetParent(parent, false);
-        }
+        GameObject go = SceneObjects.NewChild(name, parent);
         go.transform.localPosition = localPosition;
         return go;
     }

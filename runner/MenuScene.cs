@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static SceneObjects;
 
 /// <summary>
 /// The quick-game team picker scene, built in code with the objects the menu binds: the
@@ -253,11 +254,5 @@ public static class MenuScene {
         content = NewChild("Content", scrollView.transform).transform;
         scrollView.content = content;
         return scrollView;
-    }
-
-    static GameObject NewChild(string name, Transform parent) {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent, false);
-        return child;
     }
 }

@@ -53,16 +53,14 @@ public static class Program
         int cap = options.frames > 0 ? options.frames : match.DefaultFrameCap();
         Console.WriteLine("== " + pp.selectedGameModeDefinition.name + ": " + pp.selectedTeam1.nameTeam + " vs " + pp.selectedTeam2.nameTeam
             + ", level " + pp.level + ", time " + pp.time + ", " + (pp.demo ? "demo" : pp.players + " player(s)") + ", seed " + options.seed + " ==");
-        int frame = 0;
-        for (; frame < cap && !match.finished; frame++)
+        for (; match.frame < cap && !match.finished; match.frame++)
         {
             match.DriveHumans();
             Host.Step(FRAME);
             match.Watch();
             match.AnswerDialogs();
-            match.frame++;
         }
-        match.PrintEnd(frame, cap);
+        match.PrintEnd(cap);
         return 0;
     }
 
@@ -115,8 +113,8 @@ public static class Program
                 Console.WriteLine("no game mode definition for " + o.mode);
                 return false;
             }
-            pp.selectedTeam1 = Team(pp, o.team1 >= 0 ? o.team1 : 0);
-            pp.selectedTeam2 = Team(pp, o.team2 >= 0 ? o.team2 : 1);
+            pp.selectedTeam1 = pp.GetTeamByUniqueId(o.team1 >= 0 ? o.team1 : 0);
+            pp.selectedTeam2 = pp.GetTeamByUniqueId(o.team2 >= 0 ? o.team2 : 1);
             if (pp.selectedTeam1 == null || pp.selectedTeam2 == null)
             {
                 Console.WriteLine("unknown team number");
@@ -137,11 +135,6 @@ public static class Program
         }
         pp.returnToMenuAfterGame = "MenuGameModeQuickGame";
         return true;
-    }
-
-    static TeamDefinition Team(PlayerProfile pp, int no)
-    {
-        return pp.GetTeamByUniqueId(no);
     }
 
     /// <summary>
@@ -249,9 +242,8 @@ public static class Program
             }
             if (game.period != period)
             {
-                if (game.period == 2) Print("Second half, ends changed: " + Name(1) + " attacks " + (AttackDir(1) > 0 ? "right" : "left"));
-                else if (game.period == 3) Print("Extra time, ends changed: " + Name(1) + " attacks " + (AttackDir(1) > 0 ? "right" : "left"));
-                else if (game.period == 4) Print("Extra time second half, ends changed: " + Name(1) + " attacks " + (AttackDir(1) > 0 ? "right" : "left"));
+                string[] halves = { null, null, "Second half", "Extra time", "Extra time second half" };
+                if (game.period >= 2 && game.period <= 4) Print(halves[game.period] + ", ends changed: " + Name(1) + " attacks " + (AttackDir(1) > 0 ? "right" : "left"));
                 else if (game.period == 5) Print("Penalty shoot-out");
             }
             if (game.kickoff != 0 && kickoff == 0) Print("Kick-off " + Name(game.kickoff) + " (" + Score() + ")");
@@ -437,7 +429,7 @@ public static class Program
             pressFrames[pad] = frames;
         }
 
-        public void PrintEnd(int frame, int cap)
+        public void PrintEnd(int cap)
         {
             if (!finished)
             {

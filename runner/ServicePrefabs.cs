@@ -48,8 +48,6 @@ public static class ServicePrefabs
 
     static T Child<T>(GameObject parent, string name) where T : Component
     {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child.AddComponent<T>();
+        return SceneObjects.NewChild(name, parent.transform).AddComponent<T>();
     }
 }

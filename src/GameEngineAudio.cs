@@ -13,8 +13,7 @@ public class GameEngineAudio : GameEngineSingleton<GameEngineAudio>
     [HideInInspector]
     public AudioSource audioSourceBackground;
 
-    [HideInInspector]
-    public AudioSource audioSourceUI;
+    AudioSource audioSourceUI;
 
     void Awake()
     {

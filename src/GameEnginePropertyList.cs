@@ -38,7 +38,7 @@ public class GameEnginePropertyList
         return LoadFromString(File.ReadAllText(path));
     }
 
-    public string SaveToString()
+    string SaveToString()
     {
         XElement plistElement = new XElement("plist", new XAttribute("version", "1.0"), WriteValue(this));
         XDocument document = new XDocument(new XDeclaration("1.0", "UTF-8", null), plistElement);
@@ -173,7 +173,7 @@ public class GameEnginePropertyList
     /// <summary>
     /// Stores value at a path of keys, making the dictionaries on the way that are missing.
     /// </summary>
-    public void SetValueForPath(string path, object value)
+    void SetValueForPath(string path, object value)
     {
         GameEnginePropertyList dict = this;
         string[] keys = path.Split('/');
@@ -193,12 +193,17 @@ public class GameEnginePropertyList
         dict.values[keys[keys.Length - 1]] = value;
     }
 
+    static bool IsNumber(object value)
+    {
+        return value is int || value is long || value is double;
+    }
+
     public bool getBool(string key, bool defaultValue = false)
     {
         object value = GetValueForPath(key);
         if (value is bool)
             return (bool)value;
-        if (value is int || value is long || value is double)
+        if (IsNumber(value))
             return Convert.ToDouble(value) != 0;
         bool parsed;
         if (value is string && bool.TryParse((string)value, out parsed))
@@ -209,7 +214,7 @@ public class GameEnginePropertyList
     public int getInt(string key, int defaultValue = 0)
     {
         object value = GetValueForPath(key);
-        if (value is int || value is long || value is double)
+        if (IsNumber(value))
             return Convert.ToInt32(value);
         int parsed;
         if (value is string && int.TryParse((string)value, NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed))
@@ -220,7 +225,7 @@ public class GameEnginePropertyList
     public float getFloat(string key, float defaultValue = 0f)
     {
         object value = GetValueForPath(key);
-        if (value is int || value is long || value is double)
+        if (IsNumber(value))
             return Convert.ToSingle(value);
         float parsed;
         if (value is string && float.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
@@ -233,7 +238,7 @@ public class GameEnginePropertyList
         object value = GetValueForPath(key);
         if (value is string)
             return (string)value;
-        if (value is int || value is long || value is double || value is bool)
+        if (IsNumber(value) || value is bool)
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         return defaultValue;
     }

@@ -9,13 +9,7 @@ public class GameEngineScrollIndicators : MonoBehaviour {
     public Color colorActive = Color.white;
     public Color colorInactive = new Color(1f, 1f, 1f, 0.3f);
 
-    public int page;
-    public int pageCount;
-
     public void SetPage(int page, int count) {
-        this.page = page;
-        this.pageCount = count;
-
         for (int i = 0; i < transform.childCount; i++) {
             Transform dot = transform.GetChild(i);
             dot.gameObject.SetActive(i < count);

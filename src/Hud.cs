@@ -88,12 +88,13 @@ public class Hud : MonoBehaviour {
 		if (game == null) return;
 
 		// Game writes the warning text itself; it is logged here when it changes.
-		if (warningText != null && warningText.gameObject.activeSelf && warningText.text != lastWarning) {
-			lastWarning = warningText.text;
-			Debug.Log("[Hud] Warning: " + lastWarning);
-		}
-		if (warningText != null && !warningText.gameObject.activeSelf) {
-			lastWarning = null;
+		if (warningText != null) {
+			if (!warningText.gameObject.activeSelf) {
+				lastWarning = null;
+			} else if (warningText.text != lastWarning) {
+				lastWarning = warningText.text;
+				Debug.Log("[Hud] Warning: " + lastWarning);
+			}
 		}
 
 		// Replay after a goal, before the next kick-off resets the recorder.
@@ -279,18 +280,11 @@ public class Hud : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Continue on the stats or skill-game screen: leaves the match.
+	/// Continue on the stats or skill-game screen: unhooks the match from the static events and goes
+	/// back to the menu named in PlayerProfile.returnToMenuAfterGame: shown through the MenuManager
+	/// when that menu is one of its children here, otherwise by loading the menu scene.
 	/// </summary>
 	public void OnContinueClicked() {
-		LeaveMatch();
-	}
-
-	/// <summary>
-	/// Unhooks the match from the static events and goes back to the menu named in
-	/// PlayerProfile.returnToMenuAfterGame: shown through the MenuManager when that menu is one of
-	/// its children here, otherwise by loading the menu scene.
-	/// </summary>
-	public void LeaveMatch() {
 		game.RemoveDelegates();
 		Game.SetPause(false);
 		string menuName = GameEngineSingleton<PlayerProfile>.Instance.returnToMenuAfterGame;

@@ -10,8 +10,8 @@ using Rewired;
 /// </summary>
 public class Joypad : MonoBehaviour
 {
-    public const int PADS = 5;
-    public const int NEUTRAL = 4;
+    const int PADS = 5;
+    const int NEUTRAL = 4;
     const int BUTTONS = 2;
     static readonly string[] buttonNames = { "Button1", "Button2" };
 
@@ -45,13 +45,12 @@ public class Joypad : MonoBehaviour
     /// </summary>
     public bool showControls = true;
 
-    Pad[] pads;
+    Pad[] pads = NewPads();
 
     Pad current
     {
         get
         {
-            if (pads == null) Reset();
             return pads[currentJoypad >= 0 && currentJoypad < PADS ? currentJoypad : NEUTRAL];
         }
     }
@@ -62,14 +61,8 @@ public class Joypad : MonoBehaviour
     public float lastButtonPressTime { get { return current.lastButtonPressTime; } }
     public float timeSinceLastButtonPushed { get { return current.timeSinceLastButtonPushed; } }
 
-    void Awake()
-    {
-        if (pads == null) Reset();
-    }
-
     void Update()
     {
-        if (pads == null) Reset();
         float dt = Time.unscaledDeltaTime;
         for (int i = 0; i < NEUTRAL; i++)
         {
@@ -121,12 +114,23 @@ public class Joypad : MonoBehaviour
     }
 
     /// <summary>
+    /// Does the test hold for one of the buttons (index 0..1) that the test id covers.
+    /// </summary>
+    static bool AnyCovered(int button, System.Func<int, bool> test)
+    {
+        for (int b = 0; b < BUTTONS; b++)
+        {
+            if (Covers(button, b) && test(b)) return true;
+        }
+        return false;
+    }
+
+    /// <summary>
     /// Is the button held. With allPads every human pad whose player plays for team counts
     /// (Team.NotSet: any human pad); otherwise only the current pad.
     /// </summary>
     public bool ButtonPush(int button, bool allPads, Game.Team team)
     {
-        if (pads == null) Reset();
         if (!allPads)
         {
             return Held(current, button);
@@ -146,11 +150,7 @@ public class Joypad : MonoBehaviour
 
     static bool Held(Pad pad, int button)
     {
-        for (int b = 0; b < BUTTONS; b++)
-        {
-            if (Covers(button, b) && pad.held[b] && !pad.ignored[b]) return true;
-        }
-        return false;
+        return AnyCovered(button, b => pad.held[b] && !pad.ignored[b]);
     }
 
     /// <summary>
@@ -159,11 +159,7 @@ public class Joypad : MonoBehaviour
     public bool ButtonPushStart(int button)
     {
         Pad pad = current;
-        for (int b = 0; b < BUTTONS; b++)
-        {
-            if (Covers(button, b) && pad.pushStart[b] && !pad.ignored[b]) return true;
-        }
-        return false;
+        return AnyCovered(button, b => pad.pushStart[b] && !pad.ignored[b]);
     }
 
     /// <summary>
@@ -172,11 +168,7 @@ public class Joypad : MonoBehaviour
     public bool ButtonPushAfterStart(int button)
     {
         Pad pad = current;
-        for (int b = 0; b < BUTTONS; b++)
-        {
-            if (Covers(button, b) && pad.held[b] && !pad.pushStart[b] && !pad.ignored[b]) return true;
-        }
-        return false;
+        return AnyCovered(button, b => pad.held[b] && !pad.pushStart[b] && !pad.ignored[b]);
     }
 
     /// <summary>
@@ -188,11 +180,7 @@ public class Joypad : MonoBehaviour
         if (button1 == -1 && Covers(button, 0)) return true;
         if (button2 == -1 && Covers(button, 1)) return true;
         Pad pad = current;
-        for (int b = 0; b < BUTTONS; b++)
-        {
-            if (Covers(button, b) && pad.pushEnd[b]) return true;
-        }
-        return false;
+        return AnyCovered(button, b => pad.pushEnd[b]);
     }
 
     /// <summary>
@@ -201,7 +189,6 @@ public class Joypad : MonoBehaviour
     /// </summary>
     public void ButtonReset(int button, bool allPads)
     {
-        if (pads == null) Reset();
         if (Covers(button, 0)) button1 = 0;
         if (Covers(button, 1)) button2 = 0;
         for (int i = 0; i < PADS; i++)
@@ -225,20 +212,26 @@ public class Joypad : MonoBehaviour
     public void Reset()
     {
         Pad[] old = pads;
-        pads = new Pad[PADS];
+        pads = NewPads();
         for (int i = 0; i < PADS; i++)
         {
-            pads[i] = new Pad();
-            if (old != null)
+            for (int b = 0; b < BUTTONS; b++)
             {
-                for (int b = 0; b < BUTTONS; b++)
-                {
-                    pads[i].held[b] = old[i].held[b];
-                    pads[i].ignored[b] = old[i].held[b];
-                }
+                pads[i].held[b] = old[i].held[b];
+                pads[i].ignored[b] = old[i].held[b];
             }
         }
         button1 = 0;
         button2 = 0;
+    }
+
+    static Pad[] NewPads()
+    {
+        Pad[] newPads = new Pad[PADS];
+        for (int i = 0; i < PADS; i++)
+        {
+            newPads[i] = new Pad();
+        }
+        return newPads;
     }
 }

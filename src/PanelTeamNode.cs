@@ -38,7 +38,7 @@ public class PanelTeamNode : MonoBehaviour {
         panelTrophies.SetActive(!hide);
     }
 
-    public void OnWatchVideoClicked() {
+    void OnWatchVideoClicked() {
         if (onWatchVideoClicked != null) {
             onWatchVideoClicked();
         }

@@ -39,7 +39,7 @@ public class Recorder : MonoBehaviour {
 	/// Recording is on once objects are registered (modes with recordingSupported), and off during
 	/// a playback.
 	/// </summary>
-	public bool isRecording {
+	bool isRecording {
 		get { return objects.Count > 0 && !isPlaying; }
 	}
 

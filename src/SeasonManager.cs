@@ -29,31 +29,36 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         return Key(season, what + "_" + team.no);
     }
 
-    public int getRound(SeasonDefinition season)
+    int getRound(SeasonDefinition season)
     {
         return plist.getInt(Key(season, "Round"), 0);
     }
 
-    public int getPoints(SeasonDefinition season, TeamDefinition team)
+    int getPoints(SeasonDefinition season, TeamDefinition team)
     {
         return plist.getInt(Key(season, "Points", team), 0);
     }
 
+    int getGoalsFor(SeasonDefinition season, TeamDefinition team)
+    {
+        return plist.getInt(Key(season, "GoalsFor", team), 0);
+    }
+
     int getGoalDifference(SeasonDefinition season, TeamDefinition team)
     {
-        return plist.getInt(Key(season, "GoalsFor", team), 0) - plist.getInt(Key(season, "GoalsAgainst", team), 0);
+        return getGoalsFor(season, team) - plist.getInt(Key(season, "GoalsAgainst", team), 0);
     }
 
     /// <summary>
     /// The season's teams by points, then goal difference, then goals scored.
     /// </summary>
-    public List<TeamDefinition> getStandings(SeasonDefinition season)
+    List<TeamDefinition> getStandings(SeasonDefinition season)
     {
         List<TeamDefinition> standings = new List<TeamDefinition>(season.teams);
         standings.Sort((x, y) => {
             int c = getPoints(season, y).CompareTo(getPoints(season, x));
             if (c == 0) c = getGoalDifference(season, y).CompareTo(getGoalDifference(season, x));
-            if (c == 0) c = plist.getInt(Key(season, "GoalsFor", y), 0).CompareTo(plist.getInt(Key(season, "GoalsFor", x), 0));
+            if (c == 0) c = getGoalsFor(season, y).CompareTo(getGoalsFor(season, x));
             if (c == 0) c = x.no.CompareTo(y.no);
             return c;
         });

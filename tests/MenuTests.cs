@@ -242,6 +242,10 @@ public class MenuTests
         character.meshRenderer = model.AddComponent<SkinnedMeshRenderer>();
         character.meshRenderer.materials = new[] { new Material(), new Material(), new Material(), new Material() };
         GameEngineScrollIndicators dots = new GameObject("Dots").AddComponent<GameEngineScrollIndicators>();
+        for (int i = 0; i < 6; i++) new GameObject("Dot" + i).AddComponent<Image>().transform.SetParent(dots.transform, false);
+        // The dots shown (one per page) and the lit one (the current page).
+        Func<int> pageCount = () => { int n = 0; foreach (Transform dot in dots.transform) n += dot.gameObject.activeSelf ? 1 : 0; return n; };
+        Func<int> page = () => { foreach (Transform dot in dots.transform) if (dot.GetComponent<Image>().color == dots.colorActive) return dot.GetSiblingIndex(); return -1; };
 
         TeamDefinition team = ScriptableObject.CreateInstance<TeamDefinition>();
         team.colShirt1 = Color.red; team.colPants1 = Color.black; team.colSocks1 = Color.white;
@@ -254,7 +258,7 @@ public class MenuTests
         colors.scrollIndicators = dots;
         colors.teamDefinition = team;
         chooser.SetActive(true);
-        Assert.Equal(4, dots.pageCount);
+        Assert.Equal(4, pageCount());
 
         Func<Color> shirt = () => character.meshRenderer.materials[1].color;
         colors.NextColor();
@@ -266,7 +270,7 @@ public class MenuTests
         // Black pants are shown dark grey.
         Assert.Equal(new Color(0.2f, 0.2f, 0.2f), character.meshRenderer.materials[2].color);
         colors.PrevColor();
-        Assert.Equal(3, dots.page);
+        Assert.Equal(3, page());
         Assert.Equal(Color.green, shirt());
         Assert.Equal(Color.blue, character.meshRenderer.materials[2].color);
 
@@ -280,7 +284,7 @@ public class MenuTests
         Assert.Equal(Color.red, character.meshRenderer.materials[2].color);
         // A drag of 10 pixels or less is not a swipe.
         Swipe(colors, 150, 140);
-        Assert.Equal(2, dots.page);
+        Assert.Equal(2, page());
     }
 
     static void Swipe(ChangeCharacterColor colors, float fromX, float toX)

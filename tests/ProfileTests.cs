@@ -59,6 +59,14 @@ public class ProfileTests
         Assert.False(Reload().GetTeamByUniqueId(locked.no).RequiresVideoWatchToUnlock(false, true));
     }
 
+    /// <summary>
+    /// A team's table points, as the season manager keeps them in storage.
+    /// </summary>
+    static int Points(SeasonDefinition season, TeamDefinition team)
+    {
+        return GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("Season_" + season.name + "_Points_" + team.no, 0);
+    }
+
     [Fact]
     public void SimuRoundFillsTheTableAndKnockOutFollowsIt()
     {
@@ -73,10 +81,10 @@ public class ProfileTests
             Assert.False(sm.isKOPhase(season, winner));
             sm.simuRound(season, winner, loser, Game.Team.Team1, 5, 0);
         }
-        Assert.Equal(9, sm.getPoints(season, winner));
-        Assert.Equal(0, sm.getPoints(season, loser));
+        Assert.Equal(9, Points(season, winner));
+        Assert.Equal(0, Points(season, loser));
         int others = 0;
-        foreach (TeamDefinition team in season.teams) others += sm.getPoints(season, team);
+        foreach (TeamDefinition team in season.teams) others += Points(season, team);
         Assert.True(others - 9 >= season.groupRounds * 3 * 2);
 
         season = Reload().seasonDefinitions.Find(x => x.name == "Seasonnationalteam");
@@ -85,11 +93,12 @@ public class ProfileTests
         Assert.True(sm.isKOPhase(season, winner));
         Assert.False(sm.isKOPhase(season, season.teams.Find(x => x.no == 7)));
 
-        TeamDefinition opponent = sm.getStandings(season)[1];
+        // A team from the top of the table, still in the knock-out rounds.
+        TeamDefinition opponent = season.teams.Find(x => x != winner && sm.isKOPhase(season, x));
         sm.simuRound(season, winner, opponent, Game.Team.Team2, 1, 2);
         Assert.False(sm.isKOPhase(season, winner));
         Assert.True(sm.isKOPhase(season, opponent));
-        Assert.Equal(9, sm.getPoints(season, winner));
+        Assert.Equal(9, Points(season, winner));
     }
 
     [Fact]
