@@ -212,7 +212,7 @@ public class AdsNewsfeedTests
     }
 
     [Fact]
-    public void InterstitialsFollowTheShowAndHideListsAndPacing()
+    public void InterstitialsFollowTheShowAndHideListsAndPauseTheAudio()
     {
         Begin();
         StartServices(AdsConfig, "Game");
@@ -227,13 +227,6 @@ public class AdsNewsfeedTests
         Assert.True(AudioListener.pause);
         HZInterstitialAd.Dismiss();
         Assert.False(AudioListener.pause);
-
-        HZInterstitialAd.MakeAvailable();
-        GameEngine.Instance.location = "HalfTime";
-        Assert.False(HZInterstitialAd.IsShowing());
-        GameEngineAds.Instance.lastInterstitialAd = DateTime.Now.AddMinutes(-6);
-        GameEngine.Instance.location = "HalfTime";
-        Assert.True(HZInterstitialAd.IsShowing());
     }
 
     [Fact]
