@@ -248,7 +248,7 @@ public static class Program
             }
             if (game.kickoff != 0 && kickoff == 0) Print("Kick-off " + Name(game.kickoff) + " (" + Score() + ")");
             if (game.goal != 0 && goal == 0 && game.shootout == 0) Print("GOAL " + Name(game.goal) + "! " + Score());
-            if (game.out_ != 0 && out_ == 0 && game.shootout == 0) Print("Ball out at (" + game.outPos.x.ToString("0") + ", " + game.outPos.z.ToString("0") + "): " + OutText(game.out_));
+            if (game.out_ != 0 && out_ == 0 && game.shootout == 0 && game.out_ != (int)Game.Out.PenaltyMiss) Print("Ball out at (" + game.outPos.x.ToString("0") + ", " + game.outPos.z.ToString("0") + "): " + OutText(game.out_));
             if (game.goalkick == 0 && goalkick != 0) Print("Goal kick taken");
             if (game.corner == 0 && corner != 0) Print("Corner taken");
             if (game.throwin == (int)Game.Out.ThrowinDone && throwin != (int)Game.Out.ThrowinDone && throwin != 0) Print("Throw-in taken");
@@ -395,7 +395,8 @@ public static class Program
                         if (pressFrames[i] == 0 && releaseWait[i] == 0)
                         {
                             if (game.isSpecial) Press(i, "Button1", 6);
-                            else if (toGoal.magnitude < 28.0f) Press(i, "Button2", 12);
+                            // Inside Game's own shot range: BLOCKX * 6 from the goal line.
+                            else if (Mathf.Abs(toGoal.x) < Game.BLOCKX * 6.0f) Press(i, "Button2", 12);
                         }
                     }
                     else

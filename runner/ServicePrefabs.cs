@@ -28,6 +28,7 @@ public static class ServicePrefabs
         menu.AddComponent<AudioSource>();
         GameEngineNewsfeedMenu m = menu.AddComponent<GameEngineNewsfeedMenu>();
         m.newsFeedImage = Child<Image>(menu, "Image");
+        m.newsFeedImage.gameObject.AddComponent<Button>().onClick.AddPersistentListener(m.OnImageClicked);
         m.imageHeaderLandscape = Child<Image>(menu, "HeaderLandscape");
         m.imageHeaderPortrait = Child<Image>(menu, "HeaderPortrait");
 
@@ -39,6 +40,11 @@ public static class ServicePrefabs
         m.canvasGroupCloseButtonLeftPortrait = m.buttonCloseButtonLeftPortrait.gameObject.AddComponent<CanvasGroup>();
         m.buttonCloseButtonRightPortrait = Child<Button>(menu, "CloseRightPortrait");
         m.canvasGroupCloseButtonRightPortrait = m.buttonCloseButtonRightPortrait.gameObject.AddComponent<CanvasGroup>();
+
+        foreach (Button close in new[] { m.buttonCloseButtonLeftLandscape, m.buttonCloseButtonRightLandscape, m.buttonCloseButtonLeftPortrait, m.buttonCloseButtonRightPortrait })
+        {
+            close.onClick.AddPersistentListener(m.OnCloseClicked);
+        }
 
         // Awake fades this one out before it picks the button for the orientation.
         m.buttonCloseButton = m.buttonCloseButtonLeftLandscape;

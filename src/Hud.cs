@@ -68,7 +68,7 @@ public class Hud : MonoBehaviour {
 	static readonly string[] tutorTexts = {
 		"Welcome to the tutorial!\nLearn to move, pass, shoot and defend.",
 		"Move your player with the stick.\nThe arrow marks the player you control.",
-		"Tap button 1 to pass to a team mate.\nHold button 1 longer for a shot at goal.",
+		"Tap button 1 to pass to a team mate.\nPress button 2 to shoot; hold it longer for a harder shot.",
 		"The other team has the ball!\nRun at the ball carrier and press button 2 to slide in.",
 		"You play on easy.\nChoose a higher level in the settings when you are ready.",
 	};
@@ -271,10 +271,12 @@ public class Hud : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The skill-game result with the time taken, penalty seconds included.
+	/// The skill-game result with the time taken, penalty seconds included; the time goes to the
+	/// skill-game leaderboard in hundredths of a second.
 	/// </summary>
 	public void ShowSkillgameMenu() {
 		labelSkillgameTime.text = "Time " + game.getTimeAsString() + " s";
+		Social.ReportScore(game.getTimeAsInt(), Defs.leaderboardSkillgame, success => { });
 		skillgameMenu.SetActive(true);
 		Debug.Log("[Hud] Skill game: " + labelSkillgameTime.text);
 	}

@@ -18,6 +18,8 @@ public class Recorder : MonoBehaviour {
 	// Slot that the next RecordNextFrame closes; sounds logged now belong to it.
 	int frameIndex;
 	int playFrame;
+	float recordTime;
+	float recordDeltaTime;
 	float[] frameTime;
 	float[] frameDeltaTime;
 	List<AudioClip>[] frameClips;
@@ -48,12 +50,12 @@ public class Recorder : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Starts this frame with the match clock and its delta time; the objects are captured in
-	/// RecordNextFrame, after every Update has moved them.
+	/// Takes this frame's match clock and delta time; RecordNextFrame stores them with the objects,
+	/// after every Update has moved them.
 	/// </summary>
 	public void Record(float time, float deltaTime) {
-		frameTime[frameIndex] = time;
-		frameDeltaTime[frameIndex] = deltaTime;
+		recordTime = time;
+		recordDeltaTime = deltaTime;
 	}
 
 	/// <summary>
@@ -61,6 +63,8 @@ public class Recorder : MonoBehaviour {
 	/// once the ring is full.
 	/// </summary>
 	public void RecordNextFrame() {
+		frameTime[frameIndex] = recordTime;
+		frameDeltaTime[frameIndex] = recordDeltaTime;
 		foreach (var recordObject in objects) {
 			recordObject.Record(frameIndex);
 		}

@@ -170,10 +170,10 @@ public class AdsNewsfeedTests
         Assert.Equal(1f, menu.canvasGroupCloseButtonLeftLandscape.alpha);
         Assert.False(menu.buttonCloseButtonRightLandscape.interactable);
 
-        menu.OnImageClicked();
+        menu.newsFeedImage.GetComponent<Button>().OnSubmit(null);
         Assert.Equal(new[] { GameEngine.Instance.MakeAffiliateLink("https://example.com/cup") }, Application.openedURLs.ToArray());
 
-        menu.OnCloseClicked();
+        close.OnSubmit(null);
         Host.Run(40);
         Assert.True(menu == null);
         DateTime next = GameEnginePropertyList.LoadFromFile(Path.Combine(dir, "Storage.plist")).getDate("NewsfeedNextShownDate", DateTime.MinValue);

@@ -43,6 +43,11 @@ public class HudRecorderTests
             if (Game.recorder.frameCount == Defs.recordFrames) more--;
         }
         Assert.Equal(Defs.recordFrames, Game.recorder.frameCount);
+        // Game starts the next frame in its Update, before the Hud reads the oldest frame's clock.
+        float oldest = Game.recorder.GetFrameTime(0);
+        Game.recorder.Record(Game.time, FRAME);
+        Assert.Equal(oldest, Game.recorder.GetFrameTime(0));
+        Assert.True(oldest < Game.recorder.GetFrameTime(Defs.recordFrames - 1));
         Vector3[] live = trace[trace.Count - 1];
         Quaternion[] liveRotations = objects.ConvertAll(t => t.rotation).ToArray();
 

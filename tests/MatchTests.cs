@@ -191,6 +191,7 @@ public class MatchTests
         Assert.True(game.stat_score[1] > 0);
         Assert.True(game.getTimeAsInt() > 0);
         Assert.Contains(game.getTimeAsString(), game.hud.labelSkillgameTime.text);
+        Assert.Contains((Defs.leaderboardSkillgame, (long)game.getTimeAsInt()), Social.scores);
         foreach (Skillgame level in GameObject.Find("Skillgames").GetComponentsInChildren<Skillgame>(true))
         {
             Assert.False(level.gameObject.activeSelf);

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Resources (the assets under src/Resources, copied beside the
-// program, and the prefabs the host registers), TextAsset and JsonUtility.
+// program, and the prefabs the host registers; audio files load as clips without sound data),
+// TextAsset and JsonUtility.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,6 +58,7 @@ namespace UnityEngine
                 tex.LoadImage(File.ReadAllBytes(file));
                 asset = type == typeof(Sprite) ? Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)) : (Object)tex;
             }
+            else if (type == typeof(AudioClip)) asset = AudioClip.Create(Path.GetFileNameWithoutExtension(file), 0f);
             else return null;
             asset.name = Path.GetFileNameWithoutExtension(file);
             cache[path] = asset;
