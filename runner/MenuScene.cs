@@ -18,13 +18,15 @@ public static class MenuScene {
 
     /// <summary>
     /// Builds the scene; the picker, the game-mode select menu and the game settings menu start
-    /// inactive, as menus do until MenuManager shows them.
+    /// inactive, as menus do until MenuManager shows them. It is the "Menu" scene that the game
+    /// loads after a match.
     /// </summary>
     public static MenuGameModeQuickGame Build() {
         // The app's services (storage, app config, ads) are up before the first menu, as at app start.
         GameEngineSingleton<GameEngine>.Initialize();
         // The menus are children of the MenuManager, where the Hud looks for the menu to return to.
-        Transform menus = new GameObject("MenuManager", typeof(MenuManager)).transform;
+        MenuManager menuManager = new GameObject("MenuManager", typeof(MenuManager)).GetComponent<MenuManager>();
+        Transform menus = menuManager.transform;
         new GameObject("EventSystem", typeof(EventSystem));
 
         GameObject menuObject = NewChild("MenuGameModeQuickGame", menus);
@@ -32,6 +34,7 @@ public static class MenuScene {
         MenuGameModeQuickGame menu = menuObject.AddComponent<MenuGameModeQuickGame>();
 
         menu.menuGameModeSelect = NewMenu("MenuGameModeSelect", menus);
+        menuManager.startMenu = menu.menuGameModeSelect;
         menu.menuGameSettings = NewMenu("MenuGameSettings", menus);
 
         menu.labelQuickGame = NewChild("LabelQuickGame", menuObject.transform).AddComponent<Text>();
@@ -135,14 +138,23 @@ public static class MenuScene {
         if (!menu.menuGameSettings.gameObject.activeSelf) {
             Console.WriteLine("Next refused: the button is not interactable" + LockedReason(menu.leftTeamSelected) + LockedReason(menu.rightTeamSelected));
             Console.WriteLine("menu: no match is played");
+            Host.Quit();
             Environment.Exit(1);
         }
 
         Console.WriteLine("Next accepted: " + Describe(menu.leftSeasonSelected, profile.selectedTeam1) + " vs " + Describe(menu.rightSeasonSelected, profile.selectedTeam2));
+    }
 
-        // The host's part: the picks the menu saved are written out as when the app is left, so the
-        // next run's picker restores them.
-        GameEngineSingleton<GameEngineStorage>.Instance.Save();
+    /// <summary>
+    /// Prints the menu that the MenuManager shows; for the picker, its two sides.
+    /// </summary>
+    public static void PrintShown() {
+        foreach (Menu menu in GameObject.Find("MenuManager").GetComponentsInChildren<Menu>(false)) {
+            Console.WriteLine("Menu shown: " + menu.name);
+            if (menu is MenuGameModeQuickGame picker) {
+                PrintSides(picker);
+            }
+        }
     }
 
     static void PrintSeasons(MenuGameModeQuickGame menu) {

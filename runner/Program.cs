@@ -35,6 +35,7 @@ public static class Program
     {
         Options options = Parse(args);
         ServicePrefabs.Register();
+        Host.RegisterScene("Menu", () => MenuScene.Build());
         UnityEngine.Random.InitState(options.seed);
 
         if (options.menu)
@@ -61,6 +62,16 @@ public static class Program
             match.AnswerDialogs();
         }
         match.PrintEnd(cap);
+        if (match.finished)
+        {
+            // A player reads the result and presses CONTINUE; the game goes back to its menu.
+            GameObject screen = game.hud.statsMenu.activeSelf ? game.hud.statsMenu : game.hud.skillgameMenu;
+            Console.WriteLine("CONTINUE pressed");
+            screen.transform.Find("ButtonContinue").GetComponent<Button>().OnSubmit(null);
+            Host.Run(2);
+            MenuScene.PrintShown();
+        }
+        Host.Quit();
         return 0;
     }
 
@@ -133,7 +144,6 @@ public static class Program
         {
             pp.playersTeam[i] = i < players ? (i % 2 == 0 ? Game.Team.Team1 : Game.Team.Team2) : Game.Team.NotSet;
         }
-        pp.returnToMenuAfterGame = "MenuGameModeQuickGame";
         return true;
     }
 

@@ -6,7 +6,7 @@ using UnityEngine;
 /// The save data: a property list kept as Storage.plist in Application.persistentDataPath. It is
 /// read when the instance is made and written by Save. The first run records the install date and
 /// the install type of the build (GameEngine.buildConfiguration); later runs keep what was
-/// recorded.
+/// recorded. Storage is also saved when the app is paused or left.
 /// </summary>
 public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
 {
@@ -64,6 +64,19 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
         {
             WriteFile();
         }
+    }
+
+    void OnApplicationPause(bool paused)
+    {
+        if (paused)
+        {
+            Save();
+        }
+    }
+
+    void OnApplicationQuit()
+    {
+        Save();
     }
 
     public void Save()

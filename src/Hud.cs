@@ -233,7 +233,7 @@ public class Hud : MonoBehaviour {
 
 	/// <summary>
 	/// The stats screen after the final whistle, from Game's stat arrays (index 1 = Team1,
-	/// 2 = Team2) and Game.won.
+	/// 2 = Team2) and Game.won; the app is then at the "GameOver" location.
 	/// </summary>
 	public void ShowStatsAfterGame() {
 		float allBall = game.stat_ball[1] + game.stat_ball[2];
@@ -255,6 +255,7 @@ public class Hud : MonoBehaviour {
 		labelStatsCorners.text = StatLine("Corners", game.stat_corner);
 		labelStatsPenalties.text = StatLine("Penalties", game.stat_penalty);
 		statsMenu.SetActive(true);
+		GameEngineSingleton<GameEngine>.Instance.location = "GameOver";
 
 		Debug.Log("[Hud] Stats: " + labelStatsResult.text);
 		Debug.Log("[Hud] Stats: " + labelStatsScore.text);
@@ -284,20 +285,18 @@ public class Hud : MonoBehaviour {
 	/// <summary>
 	/// Continue on the stats or skill-game screen: unhooks the match from the static events and goes
 	/// back to the menu named in PlayerProfile.returnToMenuAfterGame: shown through the MenuManager
-	/// when that menu is one of its children here, otherwise by loading the menu scene.
+	/// when that menu is one of its children here (the result screens are hidden), otherwise by
+	/// loading the menu scene.
 	/// </summary>
 	public void OnContinueClicked() {
 		game.RemoveDelegates();
 		Game.SetPause(false);
 		string menuName = GameEngineSingleton<PlayerProfile>.Instance.returnToMenuAfterGame;
 		Debug.Log("[Hud] Back to menu " + menuName);
-		Menu menu = null;
-		foreach (Menu aMenu in GetMenuManager().GetComponentsInChildren<Menu>(true)) {
-			if (aMenu.name == menuName) {
-				menu = aMenu;
-			}
-		}
+		Menu menu = GetMenuManager().FindMenu(menuName);
 		if (menu != null) {
+			statsMenu.SetActive(false);
+			skillgameMenu.SetActive(false);
 			GetMenuManager().ShowMenu(menu);
 		} else {
 			SceneManager.LoadScene(menuSceneName);

@@ -8,10 +8,43 @@ using UnityEngine;
 /// </summary>
 public class MenuManager : MonoBehaviour {
 
+    /// <summary>
+    /// The first menu of the scene (the game-mode select menu); none where the scene has no menus.
+    /// </summary>
+    public Menu startMenu;
+
     private List<Menu> stack = new List<Menu>();
 
     private Menu currentMenu {
         get { return stack.Count > 0 ? stack[stack.Count - 1] : null; }
+    }
+
+    /// <summary>
+    /// A menu scene is the "Menu" location. Unless a menu was shown before, it opens on the menu
+    /// that the game returns to after a match (PlayerProfile.returnToMenuAfterGame), else on the
+    /// start menu.
+    /// </summary>
+    void Start() {
+        if (startMenu == null) {
+            return;
+        }
+        GameEngineSingleton<GameEngine>.Instance.location = "Menu";
+        if (currentMenu == null) {
+            Menu menu = FindMenu(GameEngineSingleton<PlayerProfile>.Instance.returnToMenuAfterGame);
+            ShowMenu(menu != null ? menu : startMenu);
+        }
+    }
+
+    /// <summary>
+    /// The menu of that object name among the menus kept here, or null.
+    /// </summary>
+    public Menu FindMenu(string menuName) {
+        foreach (Menu menu in GetComponentsInChildren<Menu>(true)) {
+            if (menu.name == menuName) {
+                return menu;
+            }
+        }
+        return null;
     }
 
     /// <summary>

@@ -127,7 +127,7 @@ public class HudRecorderTests
     }
 
     [Fact]
-    public void StatsAfterFullTimeShowTheMatchNumbersAndContinueLeaves()
+    public void StatsAfterFullTimeShowTheMatchNumbersAndContinueGoesBackToThePicker()
     {
         Game game = StartMatch("QuickGameParty", 0);
         Host.Step(FRAME);
@@ -151,10 +151,14 @@ public class HudRecorderTests
         Assert.Equal("Penalties " + game.stat_penalty[1] + " : " + game.stat_penalty[2], hud.labelStatsPenalties.text);
         Assert.True(game.stat_passes[1] + game.stat_passes[2] > 0);
 
+        Host.RegisterScene("Menu", () => MenuScene.Build());
         Press(hud.statsMenu.transform.Find("ButtonContinue").GetComponent<Button>());
-        Host.Step(FRAME);
+        Host.Run(2);
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-        Assert.True(game == null);
+        Assert.True(game == null && hud == null);
+        MenuGameModeQuickGame picker = UnityEngine.Object.FindObjectOfType<MenuGameModeQuickGame>();
+        Assert.True(picker.gameObject.activeSelf);
+        Assert.Equal("Menu", GameEngine.Instance.location);
         Assert.Empty(Host.exceptions);
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: the player loop that the host (runner or test) drives, the message
-// calls, coroutines, destruction, prefabs and scenes; and Time.
+// calls, coroutines, destruction, prefabs, scenes (built by what the host registers) and quitting; and Time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,6 +27,7 @@ namespace UnityEngine
         static readonly List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+        static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static string pendingScene;
         static float fixedAccumulator;
 
@@ -113,6 +114,7 @@ namespace UnityEngine
                 pendingScene = null;
                 LoadScene();
                 activeScene = s;
+                if (scenes.TryGetValue(s, out Action build)) build();
             }
         }
 
@@ -242,6 +244,15 @@ namespace UnityEngine
 
         internal static void QueueScene(string name) { pendingScene = name; }
 
+        /// <summary>Stand-in only: what the host builds when the scene of that name is loaded.</summary>
+        public static void RegisterScene(string name, Action build) { scenes[name] = build; }
+
+        /// <summary>Stand-in only: the app is left; every live behaviour gets OnApplicationQuit.</summary>
+        public static void Quit()
+        {
+            foreach (Behaviour b in LiveBehaviours()) Invoke(b, "OnApplicationQuit");
+        }
+
         public static GameObject NewPrefab(string path)
         {
             GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1), false);
@@ -259,6 +270,7 @@ namespace UnityEngine
             coroutines.Clear();
             pendingDestroy.Clear();
             prefabs.Clear();
+            scenes.Clear();
             pendingScene = null;
             activeScene = "";
             exceptions.Clear();
