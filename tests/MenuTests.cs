@@ -74,7 +74,7 @@ public class MenuTests
         Assert.Equal(9, plist.getInt("QuickGame_LeftTeam", -1));
         Assert.Equal("National Teams", plist.getString("QuickGame_RightSeason", null));
         Assert.Equal(3, plist.getInt("QuickGame_RightTeam", -1));
-        GameEngineSingleton<GameEngineStorage>.Instance.Save();
+        Host.Quit(); // the app is left: storage saves
 
         Host.Reset();
         menu = ShowPicker();
