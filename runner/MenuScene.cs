@@ -40,6 +40,8 @@ public static class MenuScene {
         menu.scrollViewSeasonsRight = NewScrollView("ScrollViewSeasonsRight", menuObject.transform, out menu.panelSeasonNodesRight);
         menu.scrollViewTeamsLeft = NewScrollView("ScrollViewTeamsLeft", menuObject.transform, out menu.panelTeamNodesLeft);
         menu.scrollViewTeamsRight = NewScrollView("ScrollViewTeamsRight", menuObject.transform, out menu.panelTeamNodesRight);
+        // Team cards a swipe's width apart, so that a swipe of one card moves one page.
+        menu.scrollViewTeamsLeft.pageWidth = menu.scrollViewTeamsRight.pageWidth = 200f;
 
         menu.teamSelectBackgroundLeft = NewChild("TeamSelectBackgroundLeft", menuObject.transform).transform;
         menu.teamSelectBackgroundRight = NewChild("TeamSelectBackgroundRight", menuObject.transform).transform;
@@ -194,7 +196,7 @@ public static class MenuScene {
 
     /// <summary>
     /// Picks "season:team" on one side: the season through SelectSeasonLeft/Right (the season
-    /// buttons' submit), the team by scrolling the team view to its page.
+    /// buttons' submit), the team by swiping the team view one page at a time to its page.
     /// </summary>
     static void Pick(MenuGameModeQuickGame menu, bool left, string pick) {
         string[] parts = pick.Split(':');
@@ -232,11 +234,34 @@ public static class MenuScene {
             if (index < 0) {
                 Console.WriteLine("menu: no team '" + teamText + "' in the " + side + " season");
             } else {
-                (left ? menu.scrollViewTeamsLeft : menu.scrollViewTeamsRight).ScrollTo(index, false);
-                Host.Step(1f / 60f);
+                GameEngineSnapScrollView scrollView = left ? menu.scrollViewTeamsLeft : menu.scrollViewTeamsRight;
+                int swipes = index - scrollView.currentPage;
+                for (int i = 0; i < Math.Abs(swipes); i++) {
+                    // A swipe to the left shows the next team.
+                    float drag = swipes > 0 ? -scrollView.pageWidth : scrollView.pageWidth;
+                    Swipe(scrollView, drag);
+                    Console.WriteLine("Swiped the " + side + " team view " + Math.Abs(drag) + " px to the " + (drag < 0 ? "left" : "right") + ": " + (left ? menu.leftTeamSelected : menu.rightTeamSelected).nameTeam);
+                }
             }
         }
         Console.WriteLine("Picked " + side + ": " + (left ? Describe(menu.leftSeasonSelected, menu.leftTeamSelected) : Describe(menu.rightSeasonSelected, menu.rightTeamSelected)));
+    }
+
+    /// <summary>
+    /// A swipe along x by drag as Unity's input module sends it: begin once the pointer has moved,
+    /// a drag each frame of the move, end on release.
+    /// </summary>
+    public static void Swipe(GameEngineSnapScrollView scrollView, float drag) {
+        PointerEventData pointer = new PointerEventData(EventSystem.current);
+        pointer.pressPosition = new Vector2(400f, 300f);
+        for (int i = 1; i <= 10; i++) {
+            pointer.position = new Vector2(400f + drag * i / 10f, 300f);
+            if (i == 1) ExecuteEvents.Execute(scrollView.gameObject, pointer, ExecuteEvents.beginDragHandler);
+            ExecuteEvents.Execute(scrollView.gameObject, pointer, ExecuteEvents.dragHandler);
+            Host.Step(1f / 60f);
+        }
+        ExecuteEvents.Execute(scrollView.gameObject, pointer, ExecuteEvents.endDragHandler);
+        Host.Step(1f / 60f);
     }
 
     static bool Matches(string name, string text) {

@@ -1,11 +1,14 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// Horizontal scroll view that snaps to pages, one page per active child of its content. Scrolling
-/// to a page always reports it through onPageChange, also when the page does not change.
+/// to a page always reports it through onPageChange, also when the page does not change. The content
+/// follows a drag along x; on release it snaps back, or to the next page in the swipe's direction
+/// once the drag passed swipeThreshold.
 /// </summary>
-public class GameEngineSnapScrollView : MonoBehaviour {
+public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler {
     public delegate void OnPageChange(int index, Transform node);
     public event OnPageChange onPageChange;
 
@@ -13,10 +16,13 @@ public class GameEngineSnapScrollView : MonoBehaviour {
     public Transform content;
     // The distance between two pages along x.
     public float pageWidth = 1f;
+    // The drag along x, in the units of pageWidth, past which a release goes to the next page.
+    public float swipeThreshold = 50f;
 
     public int currentPage = -1;
 
     private List<Transform> pages = new List<Transform>();
+    private float dragStartX;
 
     /// <summary>
     /// Snaps to the page (clamped to the pages there are) and reports it; with no pages it reports
@@ -72,5 +78,21 @@ public class GameEngineSnapScrollView : MonoBehaviour {
         if (index >= 0 && index != currentPage) {
             ScrollTo(index, animated);
         }
+    }
+
+    public void OnBeginDrag(PointerEventData eventData) {
+        dragStartX = content.localPosition.x;
+    }
+
+    public void OnDrag(PointerEventData eventData) {
+        Vector3 position = content.localPosition;
+        position.x = dragStartX + eventData.position.x - eventData.pressPosition.x;
+        content.localPosition = position;
+    }
+
+    public void OnEndDrag(PointerEventData eventData) {
+        float drag = eventData.position.x - eventData.pressPosition.x;
+        // A swipe to the left shows the next page.
+        ScrollTo(Mathf.Abs(drag) > swipeThreshold ? currentPage - (int)Mathf.Sign(drag) : currentPage, true);
     }
 }

@@ -87,6 +87,19 @@ public class MenuTests
     }
 
     [Fact]
+    public void ASwipeOnTheTeamViewSelectsTheNextTeamAndAShortDragKeepsIt()
+    {
+        Fresh();
+        MenuGameModeQuickGame menu = ShowPicker();
+
+        MenuScene.Swipe(menu.scrollViewTeamsLeft, -200f);
+        Assert.Equal("Coastria", menu.leftTeamSelected.nameTeam);
+        MenuScene.Swipe(menu.scrollViewTeamsLeft, 30f);
+        Assert.Equal("Coastria", menu.leftTeamSelected.nameTeam);
+        Assert.Equal(-200f, menu.panelTeamNodesLeft.localPosition.x);
+    }
+
+    [Fact]
     public void NextIsRefusedForALockedTeamThenGoesOnAndBackReturns()
     {
         Fresh();

@@ -8,8 +8,14 @@ namespace UnityEngine.EventSystems
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
         static readonly EventFunction<ISubmitHandler> s_SubmitHandler = (h, d) => h.OnSubmit(d);
+        static readonly EventFunction<IBeginDragHandler> s_BeginDragHandler = (h, d) => h.OnBeginDrag((PointerEventData)d);
+        static readonly EventFunction<IDragHandler> s_DragHandler = (h, d) => h.OnDrag((PointerEventData)d);
+        static readonly EventFunction<IEndDragHandler> s_EndDragHandler = (h, d) => h.OnEndDrag((PointerEventData)d);
 
         public static EventFunction<ISubmitHandler> submitHandler { get { return s_SubmitHandler; } }
+        public static EventFunction<IBeginDragHandler> beginDragHandler { get { return s_BeginDragHandler; } }
+        public static EventFunction<IDragHandler> dragHandler { get { return s_DragHandler; } }
+        public static EventFunction<IEndDragHandler> endDragHandler { get { return s_EndDragHandler; } }
 
         /// <summary>
         /// Calls functor on every component of target that implements T (a Behaviour only when it
