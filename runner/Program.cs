@@ -62,6 +62,10 @@ public static class Program
             match.AnswerDialogs();
         }
         match.PrintEnd(cap);
+        if (match.finished && pp.selectedGameModeDefinition.gameMode == GameMode.Season)
+        {
+            PrintTable(pp.selectedGameModeDefinition.seasonDefinition);
+        }
         if (match.finished)
         {
             // A player reads the result and presses CONTINUE; the game goes back to its menu.
@@ -131,6 +135,10 @@ public static class Program
                 Console.WriteLine("unknown team number");
                 return false;
             }
+            if (gameMode == GameMode.Season && !SeasonFixture(pp))
+            {
+                return false;
+            }
         }
         // The skill game is played by one human; the host plays that pad.
         int players = pp.selectedGameModeDefinition.gameMode == GameMode.Skillgame ? Mathf.Max(1, o.players) : o.players;
@@ -145,6 +153,50 @@ public static class Program
             pp.playersTeam[i] = i < players ? (i % 2 == 0 ? Game.Team.Team1 : Game.Team.Team2) : Game.Team.NotSet;
         }
         return true;
+    }
+
+    /// <summary>
+    /// What the season menu sets: team1, a team of the mode's season, plays its opponent of the
+    /// current round. Without one it says why and no match is played.
+    /// </summary>
+    static bool SeasonFixture(PlayerProfile pp)
+    {
+        SeasonDefinition season = pp.selectedGameModeDefinition.seasonDefinition;
+        SeasonManager sm = GameEngineSingleton<SeasonManager>.Instance;
+        TeamDefinition team = pp.selectedTeam1;
+        if (!season.teams.Contains(team))
+        {
+            Console.WriteLine("unknown team number: " + team.no + " is not in " + season.seasonName);
+            return false;
+        }
+        pp.selectedTeam2 = sm.getOpponent(season, team);
+        if (pp.selectedTeam2 != null)
+        {
+            Console.WriteLine(season.seasonName + ", round " + (sm.getRound(season) + 1) + ": " + team.nameTeam + " vs " + pp.selectedTeam2.nameTeam);
+            return true;
+        }
+        List<TeamDefinition> stillIn = season.teams.FindAll(x => sm.isKOPhase(season, x));
+        if (stillIn.Count == 1) Console.WriteLine(season.seasonName + " is over: " + stillIn[0].nameTeam + " is left as its winner");
+        else if (stillIn.Count > 0 && !stillIn.Contains(team)) Console.WriteLine(team.nameTeam + " is out of " + season.seasonName);
+        else Console.WriteLine(team.nameTeam + " has no match in this round of " + season.seasonName);
+        Console.WriteLine("season: no match is played");
+        return false;
+    }
+
+    /// <summary>
+    /// The season's table after the round: points, goal difference, goals, and who is out.
+    /// </summary>
+    static void PrintTable(SeasonDefinition season)
+    {
+        SeasonManager sm = GameEngineSingleton<SeasonManager>.Instance;
+        bool ko = season.teams.Exists(x => sm.isKOPhase(season, x));
+        Console.WriteLine(season.seasonName + " after round " + sm.getRound(season) + (ko ? " (knock-out rounds)" : "") + ":");
+        List<TeamDefinition> standings = sm.getStandings(season);
+        foreach (TeamDefinition team in standings)
+        {
+            Console.WriteLine("  " + (standings.IndexOf(team) + 1) + ". " + team.nameTeam.PadRight(12) + " " + sm.getPoints(season, team) + " pts, goal difference "
+                + sm.getGoalDifference(season, team) + ", goals " + sm.getGoalsFor(season, team) + (ko && !sm.isKOPhase(season, team) ? ", out" : ""));
+        }
     }
 
     /// <summary>

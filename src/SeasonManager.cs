@@ -29,22 +29,22 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         return Key(season, what + "_" + team.no);
     }
 
-    int getRound(SeasonDefinition season)
+    public int getRound(SeasonDefinition season)
     {
         return plist.getInt(Key(season, "Round"), 0);
     }
 
-    int getPoints(SeasonDefinition season, TeamDefinition team)
+    public int getPoints(SeasonDefinition season, TeamDefinition team)
     {
         return plist.getInt(Key(season, "Points", team), 0);
     }
 
-    int getGoalsFor(SeasonDefinition season, TeamDefinition team)
+    public int getGoalsFor(SeasonDefinition season, TeamDefinition team)
     {
         return plist.getInt(Key(season, "GoalsFor", team), 0);
     }
 
-    int getGoalDifference(SeasonDefinition season, TeamDefinition team)
+    public int getGoalDifference(SeasonDefinition season, TeamDefinition team)
     {
         return getGoalsFor(season, team) - plist.getInt(Key(season, "GoalsAgainst", team), 0);
     }
@@ -52,7 +52,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
     /// <summary>
     /// The season's teams by points, then goal difference, then goals scored.
     /// </summary>
-    List<TeamDefinition> getStandings(SeasonDefinition season)
+    public List<TeamDefinition> getStandings(SeasonDefinition season)
     {
         List<TeamDefinition> standings = new List<TeamDefinition>(season.teams);
         standings.Sort((x, y) => {
@@ -85,6 +85,47 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
     }
 
     /// <summary>
+    /// The current round's fixtures: the teams that play this round (all in the table rounds,
+    /// those still in during the knock-out rounds) in number order, paired by the circle method:
+    /// the first stays, the others turn one place a round, so each table round brings new pairs.
+    /// With an odd number one team is paired with null: it has no match this round.
+    /// </summary>
+    List<TeamDefinition[]> getFixtures(SeasonDefinition season)
+    {
+        bool ko = inKORounds(season);
+        List<TeamDefinition> teams = season.teams.FindAll(team => !ko || isStillIn(season, team));
+        teams.Sort((x, y) => x.no.CompareTo(y.no));
+        if (teams.Count % 2 == 1)
+        {
+            teams.Add(null);
+        }
+        int n = teams.Count;
+        int round = getRound(season);
+        List<TeamDefinition[]> fixtures = new List<TeamDefinition[]>();
+        for (int i = 0; i < n / 2; i++)
+        {
+            TeamDefinition a = i == 0 ? teams[0] : teams[1 + (i - 1 + round) % (n - 1)];
+            TeamDefinition b = teams[1 + (n - 2 - i + round) % (n - 1)];
+            fixtures.Add(new TeamDefinition[] { a, b });
+        }
+        return fixtures;
+    }
+
+    /// <summary>
+    /// The team's opponent in the current round, or null when the team is out of the season, has
+    /// no match this round, or is the one team left.
+    /// </summary>
+    public TeamDefinition getOpponent(SeasonDefinition season, TeamDefinition team)
+    {
+        foreach (TeamDefinition[] fixture in getFixtures(season))
+        {
+            if (fixture[0] == team) return fixture[1];
+            if (fixture[1] == team) return fixture[0];
+        }
+        return null;
+    }
+
+    /// <summary>
     /// Records the played match and simulates the round's other fixtures from the teams'
     /// ratings, then saves. In the table rounds a win gives 3 points and a draw 1; in the
     /// knock-out rounds the loser is out.
@@ -93,25 +134,19 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
     {
         bool ko = inKORounds(season);
         int round = getRound(season);
-
-        List<TeamDefinition> others = new List<TeamDefinition>();
-        foreach (TeamDefinition team in season.teams)
-        {
-            if (team != team1 && team != team2 && (!ko || isStillIn(season, team)))
-            {
-                others.Add(team);
-            }
-        }
-        others.Sort((x, y) => x.no.CompareTo(y.no));
+        List<TeamDefinition[]> fixtures = getFixtures(season);
 
         recordResult(season, ko, team1, team2, won, score1, score2);
 
-        // The others are paired in number order, shifted by the round so that the pairs change.
-        int n = others.Count;
-        for (int i = 0; i + 1 < n; i += 2)
+        // The fixtures without a team of the played match.
+        foreach (TeamDefinition[] fixture in fixtures)
         {
-            TeamDefinition a = others[(i + round) % n];
-            TeamDefinition b = others[(i + 1 + round) % n];
+            TeamDefinition a = fixture[0];
+            TeamDefinition b = fixture[1];
+            if (a == null || b == null || a == team1 || a == team2 || b == team1 || b == team2)
+            {
+                continue;
+            }
             int goalsA = simuGoals(a, b);
             int goalsB = simuGoals(b, a);
             if (ko && goalsA == goalsB)
@@ -121,6 +156,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
             }
             Game.Team winner = goalsA > goalsB ? Game.Team.Team1 : (goalsB > goalsA ? Game.Team.Team2 : Game.Team.NotSet);
             recordResult(season, ko, a, b, winner, goalsA, goalsB);
+            Debug.Log("SeasonManager: " + season.seasonName + " round " + (round + 1) + ": " + a.nameShort + " " + goalsA + ":" + goalsB + " " + b.nameShort);
         }
 
         plist.setInt(Key(season, "Round"), round + 1);

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -74,31 +76,34 @@ public class ProfileTests
         UnityEngine.Random.InitState(1);
         SeasonManager sm = GameEngineSingleton<SeasonManager>.Instance;
         SeasonDefinition season = pp.seasonDefinitions.Find(x => x.name == "Seasonnationalteam");
-        TeamDefinition winner = pp.GetTeamByUniqueId(0);
-        TeamDefinition loser = pp.GetTeamByUniqueId(7);
+        TeamDefinition team = season.teams.Find(x => x.no == 0);
+        // The table rounds, each won against the round's opponent, as Game calls simuRound.
+        List<TeamDefinition> opponents = new List<TeamDefinition>();
         for (int round = 0; round < season.groupRounds; round++)
         {
-            Assert.False(sm.isKOPhase(season, winner));
-            sm.simuRound(season, winner, loser, Game.Team.Team1, 5, 0);
+            Assert.False(sm.isKOPhase(season, team));
+            opponents.Add(sm.getOpponent(season, team));
+            sm.simuRound(season, team, opponents[round], Game.Team.Team1, 5, 0);
         }
-        Assert.Equal(9, Points(season, winner));
-        Assert.Equal(0, Points(season, loser));
-        int others = 0;
-        foreach (TeamDefinition team in season.teams) others += Points(season, team);
-        Assert.True(others - 9 >= season.groupRounds * 3 * 2);
+        Assert.Equal(season.groupRounds, opponents.Distinct().Count());
+        Assert.Equal(9, Points(season, team));
+        int others = -9;
+        foreach (TeamDefinition other in season.teams) others += Points(season, other);
+        Assert.True(others >= season.groupRounds * 3 * 2);
 
+        // The knock-out among the top half: a team that is out gets no match; one team is left.
         season = Reload().seasonDefinitions.Find(x => x.name == "Seasonnationalteam");
         sm = GameEngineSingleton<SeasonManager>.Instance;
-        winner = season.teams.Find(x => x.no == 0);
-        Assert.True(sm.isKOPhase(season, winner));
-        Assert.False(sm.isKOPhase(season, season.teams.Find(x => x.no == 7)));
-
-        // A team from the top of the table, still in the knock-out rounds.
-        TeamDefinition opponent = season.teams.Find(x => x != winner && sm.isKOPhase(season, x));
-        sm.simuRound(season, winner, opponent, Game.Team.Team2, 1, 2);
-        Assert.False(sm.isKOPhase(season, winner));
-        Assert.True(sm.isKOPhase(season, opponent));
-        Assert.Equal(9, Points(season, winner));
+        team = season.teams.Find(x => x.no == 0);
+        Assert.Equal(season.teams.Count / 2, season.teams.FindAll(x => sm.isKOPhase(season, x)).Count);
+        for (TeamDefinition opponent; (opponent = sm.getOpponent(season, team)) != null; )
+        {
+            Assert.True(sm.isKOPhase(season, opponent));
+            foreach (TeamDefinition other in season.teams.FindAll(x => !sm.isKOPhase(season, x))) Assert.Null(sm.getOpponent(season, other));
+            sm.simuRound(season, team, opponent, Game.Team.Team1, 2, 1);
+        }
+        Assert.Equal(new[] { team }, season.teams.FindAll(x => sm.isKOPhase(season, x)));
+        Assert.Equal(9, Points(season, team));
     }
 
     [Fact]
