@@ -12,7 +12,7 @@ using UnityEngine.UI;
 /// frame. Dialogs that pause the match are answered as a player would (OK, RESUME).
 ///
 /// dotnet run --project runner -- [menu] [mode=QuickGame|Tutorial|Space|Shootout|Season|Skillgame|Party]
-///     [team1=no] [team2=no] [level=0..3] [time=0..4] [players=0..2] [seed=n] [frames=n]
+///     [team1=no] [team2=no] [level=0..3] [time=0..4] [players=0..2] [seed=n] [frames=n] [autorun=1]
 /// </summary>
 public static class Program
 {
@@ -29,6 +29,7 @@ public static class Program
         public int players = 0;
         public int seed = 1;
         public int frames = -1;
+        public bool autoRun;
     }
 
     public static int Main(string[] args)
@@ -83,6 +84,7 @@ public static class Program
                 case "players": o.players = Mathf.Clamp(int.Parse(value, CultureInfo.InvariantCulture), 0, 2); break;
                 case "seed": o.seed = int.Parse(value, CultureInfo.InvariantCulture); break;
                 case "frames": o.frames = int.Parse(value, CultureInfo.InvariantCulture); break;
+                case "autorun": o.autoRun = value == "1"; break;
             }
         }
         if (o.menu && o.mode != "Party")
@@ -125,7 +127,8 @@ public static class Program
         int players = pp.selectedGameModeDefinition.gameMode == GameMode.Skillgame ? Mathf.Max(1, o.players) : o.players;
         pp.level = o.level;
         pp.time = o.time;
-        pp.autoRun = false;
+        // The settings menu's automatic running (touch mode), for one human player on team 1.
+        pp.autoRun = o.autoRun && players == 1;
         pp.homeMatch = true;
         pp.demo = players == 0;
         pp.players = players;
@@ -164,6 +167,10 @@ public static class Program
         readonly System.Random aimRandom;
         readonly float[] aim = new float[4];
         int aimKick = -1;
+        // Touch mode: the screen point of a tap that began this frame, frames to the next tap, and
+        // the passes and shots of team 1 seen so far.
+        Vector3 tapAt;
+        int tapWait, passes, shots;
 
         public Match(Game game, PlayerProfile pp, int seed)
         {
@@ -364,6 +371,11 @@ public static class Program
             {
                 return;
             }
+            if (pp.autoRun)
+            {
+                DriveTouch();
+                return;
+            }
             int kick = game.penalty != 0 ? game.shootout * 3 + game.penalty : -1;
             if (kick != aimKick)
             {
@@ -421,6 +433,53 @@ public static class Program
                     if (releaseWait[i] > 0) releaseWait[i]--;
                 }
             }
+        }
+
+        /// <summary>
+        /// Touch mode: the players run by themselves and the host taps the screen (a touch that
+        /// begins on one frame and ends on the next). While team 1 has the ball it taps a team mate
+        /// ahead of the carrier, or behind the goal line when the goal it attacks is near enough to
+        /// be on the screen; a tap on a team mate also takes its set pieces.
+        /// </summary>
+        void DriveTouch()
+        {
+            if (game.stat_passes[1] > passes) Print("Pass to player " + game.getBall);
+            if (game.stat_shots[1] > shots) Print("Shot by player " + game.hadBall);
+            passes = game.stat_passes[1];
+            shots = game.stat_shots[1];
+            if (tapAt != Vector3.zero)
+            {
+                Input.SetTouches(new Touch { position = tapAt, phase = TouchPhase.Ended });
+                tapAt = Vector3.zero;
+                return;
+            }
+            Input.SetTouches();
+            int carrier = game.hasBall;
+            if (--tapWait > 0 || carrier < 0 || carrier != game.hasCtrl[0] || game.end != 0 || game.intro != 0 || game.isSpecial && game.timer < 1.0f)
+            {
+                return;
+            }
+            Stick s = sticks[carrier];
+            int dir = AttackDir(1);
+            // Behind the goal line, beside the goal, when that is on the screen.
+            tapAt = game.mainCamera.WorldToScreenPoint(new Vector3(dir * (Game.HALFX + 2.0f), 0.0f, (s.pos3d.z > 0 ? 1 : -1) * (Game.GOALZ + 2.0f)));
+            string what = "behind the goal line";
+            if (game.isSpecial || tapAt.x < 0 || tapAt.x > Screen.width)
+            {
+                // The nearest team mate ahead of the carrier, else the nearest one.
+                int mate = -1;
+                float best = float.MaxValue;
+                for (int ki = 1; ki < 11; ki++)
+                {
+                    float d = (sticks[ki].pos3d - s.pos3d).magnitude + ((sticks[ki].pos3d.x - s.pos3d.x) * dir > 0 ? 0.0f : 100.0f);
+                    if (ki != carrier && sticks[ki].active && d < best) { best = d; mate = ki; }
+                }
+                tapAt = game.mainCamera.WorldToScreenPoint(sticks[mate].pos3d);
+                what = "on player " + mate;
+            }
+            Input.SetTouches(new Touch { position = tapAt, phase = TouchPhase.Began });
+            Print("Tap at (" + tapAt.x.ToString("0") + ", " + tapAt.y.ToString("0") + ") " + what);
+            tapWait = 90;
         }
 
         void Press(int pad, string button, int frames)

@@ -166,6 +166,34 @@ public class MatchTests
     }
 
     [Fact]
+    public void TouchModeTapOnATeamMatePassesToHimAndTapOnEmptyGrassPassesToNobody()
+    {
+        Game game = StartMatch("QuickGame", 1);
+        GameEngineSingleton<PlayerProfile>.Instance.autoRun = true;
+        Stick[] sticks = Sticks();
+        // A tap: a touch that begins on one frame and ends on the next, at the spot's screen point.
+        Action<Vector3> tap = spot =>
+        {
+            Vector3 at = game.mainCamera.WorldToScreenPoint(spot);
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+            Host.Step(FRAME);
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
+            Host.Step(FRAME);
+        };
+        Assert.True(RunUntil(game, () => game.isGameRunning && game.hasBall > 0 && game.hasBall < 11 && game.hasBall == game.hasCtrl[0] && sticks[game.hasBall].canRun(), 3000));
+        int carrier = game.hasBall, passes = game.stat_passes[1];
+
+        tap(new Vector3(0.0f, 0.0f, -Game.HALFZ));
+        Assert.Equal(carrier, game.hasBall);
+        Assert.Equal(passes, game.stat_passes[1]);
+
+        int mate = carrier == 10 ? 9 : 10;
+        tap(sticks[mate].pos3d);
+        Assert.Equal(passes + 1, game.stat_passes[1]);
+        Assert.Equal(mate, game.getBall);
+    }
+
+    [Fact]
     public void SkillgameCountsTimeAndGoalsUntilItsLevelsAreDone()
     {
         Game game = StartMatch("Skillgame", 1);

@@ -88,6 +88,12 @@ namespace UnityEngine
         }
 
         // Pixels (origin bottom left) and, in z, the distance in front of the camera in world units.
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float tanY = (float)Math.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
+            return new Vector3((local.x / (local.z * tanY * aspect) + 1f) * 0.5f * Screen.width, (local.y / (local.z * tanY) + 1f) * 0.5f * Screen.height, local.z);
+        }
     }
 
     public static class GeometryUtility
