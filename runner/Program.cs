@@ -63,12 +63,12 @@ public static class Program
             match.AnswerDialogs();
         }
         match.PrintEnd(cap);
-        if (match.finished && pp.selectedGameModeDefinition.gameMode == GameMode.Season)
-        {
-            PrintTable(pp.selectedGameModeDefinition.seasonDefinition);
-        }
         if (match.finished)
         {
+            if (pp.selectedGameModeDefinition.gameMode == GameMode.Season)
+            {
+                PrintTable(pp.selectedGameModeDefinition.seasonDefinition);
+            }
             // A player reads the result and presses CONTINUE; the game goes back to its menu.
             GameObject screen = game.hud.statsMenu.activeSelf ? game.hud.statsMenu : game.hud.skillgameMenu;
             Console.WriteLine("CONTINUE pressed");
@@ -192,12 +192,13 @@ public static class Program
     static void PrintTable(SeasonDefinition season)
     {
         SeasonManager sm = GameEngineSingleton<SeasonManager>.Instance;
-        bool ko = season.teams.Exists(x => sm.isKOPhase(season, x));
+        bool ko = sm.inKORounds(season);
         Console.WriteLine(season.seasonName + " after round " + sm.getRound(season) + (ko ? " (knock-out rounds)" : "") + ":");
         List<TeamDefinition> standings = sm.getStandings(season);
-        foreach (TeamDefinition team in standings)
+        for (int place = 1; place <= standings.Count; place++)
         {
-            Console.WriteLine("  " + (standings.IndexOf(team) + 1) + ". " + team.nameTeam.PadRight(12) + " " + sm.getPoints(season, team) + " pts, goal difference "
+            TeamDefinition team = standings[place - 1];
+            Console.WriteLine("  " + place + ". " + team.nameTeam.PadRight(12) + " " + sm.getPoints(season, team) + " pts, goal difference "
                 + sm.getGoalDifference(season, team) + ", goals " + sm.getGoalsFor(season, team) + (ko && !sm.isKOPhase(season, team) ? ", out" : ""));
         }
     }

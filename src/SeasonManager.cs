@@ -65,7 +65,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         return standings;
     }
 
-    bool inKORounds(SeasonDefinition season)
+    public bool inKORounds(SeasonDefinition season)
     {
         return season.groupRounds > 0 && getRound(season) >= season.groupRounds;
     }
