@@ -108,7 +108,7 @@ public class Ball : MonoBehaviour
 		float yPower = header ? 0 : 15f;
 		setAcceleration(dir.x*power,yPower + (overGoal?10:0),dir.z*power);
 
-		Game.PlayRecordableAudioClip(audioClipBallKick, Vector3.zero, power);
+		Game.PlayRecordableAudioClip(audioClipBallKick, Vector3.zero, unmodp);
 	}
 
 	public void passTo(float xx,float zz,float power,bool toHead = false, bool playSound = true){

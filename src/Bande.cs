@@ -60,7 +60,7 @@ public class Bande : MonoBehaviour {
             timeUntilScroll -= Time.unscaledDeltaTime;
             if (timeUntilScroll < 0)
             {
-                timeUntilScroll = 3f;
+                timeUntilScroll = timeBetweenScroll;
                 scroll = true;
             }
         }

@@ -770,9 +770,9 @@ public partial class Game : Photon.MonoBehaviour
         else if (hadBall != -1)
         {
             float dir = -side;
-            // Both conditions test Team1 only, so for Team2 carriers the lead always grows.
-            if ((stick[hadBall].team == Team.Team1 && dir > 0 && stick[hadBall].runDir.x < 0) ||
-                (stick[hadBall].team == Team.Team1 && dir < 0 && stick[hadBall].runDir.x > 0))
+            // The lead decays while the carrier runs back; Team2 attacks the other way.
+            if (((stick[hadBall].team == Team.Team1) == (dir > 0) && stick[hadBall].runDir.x < 0) ||
+                ((stick[hadBall].team == Team.Team1) == (dir < 0) && stick[hadBall].runDir.x > 0))
             {
                 cameraShiftX *= BALLD;
             }
@@ -1096,8 +1096,8 @@ public partial class Game : Photon.MonoBehaviour
             }
 
         }
-        // Penalty step 0 waits until both the taker (who + 9) and the goalkeeper are on their
-        // spots, then whistles and moves to step 1.
+        // Penalty step 0 waits until both the taker (who + 9) and the defending goalkeeper
+        // (11 - who) are on their spots, then whistles and moves to step 1.
         if (penalty != 0 && penaltyStep == 0)
         {
             joypad.ButtonReset(0, false);
@@ -1105,7 +1105,7 @@ public partial class Game : Photon.MonoBehaviour
             // Wait until penalty player arrives
             int who = penalty == 1 ? 0 : 11;
             int whoGoal = who + 9;
-            if (distToRunTo(who) < 0.5f && distToRunTo(whoGoal) < 0.5f)
+            if (distToRunTo(11 - who) < 0.5f && distToRunTo(whoGoal) < 0.5f)
             {
                 penaltyStep = 1;
             }
@@ -1704,8 +1704,8 @@ public partial class Game : Photon.MonoBehaviour
                 end = 0;
                 start = 0;
                 // Moves to the half-time screen after period 1, and after period 2 when overtime
-                // is possible.
-                if (period == 1 || (overtime && period == 2))
+                // is possible; preparePeriod has already counted the next period.
+                if (period == 2 || (overtime && period == 3))
                 {
                     GameEngineSingleton<GameEngine>.Instance.location = "HalfTime";
                     Debug.Log("333333333333333333333333333");
@@ -3462,7 +3462,7 @@ public partial class Game : Photon.MonoBehaviour
             // Player runs toward his own goal
             bool heAimsForTheWrongGoal = false;
             if (t == 1 && ((stick[hasBall].runDir.x < -0.1f && side < 0) || (stick[hasBall].runDir.x > 0.1f && side > 0))
-                || t == 2 && ((stick[hasBall].runDir.x > -0.1f && side < 0) || (stick[hasBall].runDir.x < 0.1f && side > 0)))
+                || t == 2 && ((stick[hasBall].runDir.x > 0.1f && side < 0) || (stick[hasBall].runDir.x < -0.1f && side > 0)))
                 heAimsForTheWrongGoal = true;
             // Only if close to goal - shoot!
             if (Mathf.Abs(ball.x - dirX) < BLOCKX * 6.0f || isSkillgame)
@@ -3493,7 +3493,7 @@ public partial class Game : Photon.MonoBehaviour
                 hasBall = -1;
                 // The keeper reacts after 0.1..0.34 s (lower for strong keepers), 5% of the time
                 // 0.1 s later.
-                goalieDelay = 0.1f + CCRANDOM_0_1() * (1.2f - pref_goalie[t]) * 0.2f;
+                goalieDelay = 0.1f + CCRANDOM_0_1() * (1.2f - pref_goalie[3 - t]) * 0.2f;
                 // 5%
                 if (CCRANDOM_0_1() > 0.95f)
                 {
@@ -3735,7 +3735,7 @@ public partial class Game : Photon.MonoBehaviour
             getBall = targetTeam;
             hadBall = who;
             hasBall = -1;
-            goalieDelay = 0.1f + CCRANDOM_0_1() * (1.2f - pref_goalie[t]) * 0.2f;
+            goalieDelay = 0.1f + CCRANDOM_0_1() * (1.2f - pref_goalie[3 - t]) * 0.2f;
             // 5%
             if (CCRANDOM_0_1() > 0.95f)
             {
@@ -4297,7 +4297,7 @@ public partial class Game : Photon.MonoBehaviour
             bool useDefendCode = joypad.ButtonPush(1, false, Team.NotSet) || pp.autoRun;
             if (!useDefendCode)
             {
-                for (int i = 0; i < 11; i++)
+                for (int i = opp; i < opp + 11; i++)
                 {
                     stick[i].defend = 0;
                 }

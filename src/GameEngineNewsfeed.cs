@@ -62,6 +62,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
     {
         var webTex = www.texture;
         var bystring = filename.Contains(".jpg") ? webTex.EncodeToJPG() : webTex.EncodeToPNG();
+        Destroy(webTex);
         var tex = new Texture2D(4, 4);
         tex.LoadImage(bystring);
 

@@ -42,13 +42,13 @@ public class GameEngineNewsfeedMenu : MonoBehaviour
         // Without a Left or Right setting the close button side is a coin flip: above 0.5 is
         // right.
         float buttonpos = UnityEngine.Random.value;
-        // Config values are milliseconds: 2000 becomes 2 seconds. The fallback is scaled up by
-        // 1000 so the division returns the field's own seconds value.
-        timeCloseButtonDelay = GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig.getFloat("Newsfeed/CloseButtonDelay", timeCloseButtonDelay * 1000.0f) / 1000.0f;
-        timeCloseButtonFadeIn = GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig.getFloat("Newsfeed/CloseButtonFade", timeCloseButtonFadeIn * 1000.0f) / 1000.0f;
 
         if (GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig != null)
         {
+            // Config values are milliseconds: 2000 becomes 2 seconds. The fallback is scaled up by
+            // 1000 so the division returns the field's own seconds value.
+            timeCloseButtonDelay = GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig.getFloat("Newsfeed/CloseButtonDelay", timeCloseButtonDelay * 1000.0f) / 1000.0f;
+            timeCloseButtonFadeIn = GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig.getFloat("Newsfeed/CloseButtonFade", timeCloseButtonFadeIn * 1000.0f) / 1000.0f;
             string buttonpostype = GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig.getString("Newsfeed/CloseButtonPosition", null);
             if (!string.IsNullOrEmpty(buttonpostype))
             {
@@ -180,7 +180,7 @@ public class GameEngineNewsfeedMenu : MonoBehaviour
             this.buttonCloseButton.interactable = true;
             // With delay 2 and fade 1: at 2.5 s alpha is 0.5, at 3 s it is 1, and later values are
             // clamped to 1.
-            this.canvasGroupCloseButton.alpha = 1f - (this.timeCloseButtonDelay + this.timeCloseButtonFadeIn - this.time);
+            this.canvasGroupCloseButton.alpha = 1f - (this.timeCloseButtonDelay + this.timeCloseButtonFadeIn - this.time) / this.timeCloseButtonFadeIn;
             if (this.canvasGroupCloseButton.alpha > 1f)
             {
                 this.canvasGroupCloseButton.alpha = 1f;

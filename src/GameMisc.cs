@@ -98,9 +98,8 @@ public partial class Game : Photon.MonoBehaviour
                     {
                         hasCtrl[ki] = who;
                         pllayersTeamClone[ki] = Team.NotSet;
-                        // This extra step skips the next slot, so two humans on adjacent slots do
-                        // not both get sticks from one list.
-                        ki++;
+                        // One human a stick: the next human of this team takes the next stick.
+                        break;
                     }
                 }
             }

@@ -180,6 +180,11 @@ public class AdsNewsfeedTests
         Assert.InRange((next - DateTime.Now).TotalSeconds, 3500, 3601);
         GameEngine.Instance.location = "Menu";
         Assert.Null(UnityEngine.Object.FindObjectOfType<GameEngineNewsfeedMenu>());
+
+        // Without an app config the menu keeps its own close button timing.
+        GameEngineAppConfig.Instance.appConfig = null;
+        menu = UnityEngine.Object.Instantiate(GameEngineNewsfeed.Instance.gameEngineNewsFeedMenuPrefab).GetComponent<GameEngineNewsfeedMenu>();
+        Assert.Equal(2f, menu.timeCloseButtonDelay);
         Assert.Empty(Host.exceptions);
     }
 

@@ -131,6 +131,14 @@ public class MatchTests
         Assert.Equal(35.0f, ball.x, 3);
         Assert.Equal(new Vector3(Game.MAXZ, 0.0f, 0.0f), sticks[9].runTo);
         Assert.Equal(new Vector3(44.0f, 0.0f, 0.0f), sticks[11].runTo);
+
+        // The whistle waits for the taker and the defending keeper, not the taker's own keeper.
+        sticks[9].pos3d = sticks[9].runTo;
+        sticks[0].pos3d = sticks[0].runTo;
+        sticks[11].pos3d = new Vector3(20.0f, 0.0f, 0.0f);
+        Host.Step(FRAME);
+        Assert.Equal(0, game.penaltyStep);
+        Assert.True(RunUntil(game, () => game.penaltyStep != 0, 600));
     }
 
     [Fact]
@@ -163,6 +171,17 @@ public class MatchTests
         Vector3 moved = controlled.pos3d - from;
         Assert.True(moved.z > 2.0f, "moved " + moved);
         Assert.True(Mathf.Abs(moved.x) < moved.z, "moved " + moved);
+    }
+
+    [Fact]
+    public void TwoHumansOfATeamInSlotsApartGetAStickEach()
+    {
+        Game game = TestScene.StartMatch("QuickGame", 2);
+        PlayerProfile pp = GameEngineSingleton<PlayerProfile>.Instance;
+        pp.playersTeam[1] = Game.Team.NotSet;
+        pp.playersTeam[2] = Game.Team.Team1;
+        Host.Step(FRAME);
+        Assert.Equal(new[] { 9, -1, 8, -1 }, game.hasCtrl[0..4]);
     }
 
     [Fact]
