@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Builds the match scene in code with the objects the scripts look up or bind (gaps.md part D)
+/// Builds the match scene in code with the objects the scripts look up or bind
 /// and what a stadium carries: pitch variants (Locations), the stick template, the ball with its
 /// shadows, goals with posts and nets, the pitch floor, cameras with the pitch limit markers, team
 /// flags, glitter, ad boards, corner flags, the FPS limiter, the recorder, the Hud with its
@@ -20,7 +20,7 @@ public static class MatchScene
 
     /// <summary>
     /// Skill-game levels, in order, with each level's ball spots (x, z): three, since Game adds a
-    /// penalty for each of its three balls not scored, and no more fit (gaps C13).
+    /// penalty for each of its three balls not scored, and no more fit.
     /// </summary>
     public static readonly Vector2[][] skillgameLevels =
     {
