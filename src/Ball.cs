@@ -65,7 +65,7 @@ public class Ball : MonoBehaviour
 		shadowRot1 = shadow1.rotation;
 		shadowRot2 = shadow2.rotation;
 		landspotRot = landspot.rotation;
-		grasParticle =(ParticleSystem) GameObject.Find("GrasParticle").GetComponent<ParticleSystem>();
+		grasParticle = GameObject.Find("GrasParticle").GetComponent<ParticleSystem>();
 	}
 
 	public void reset(float px,float py,float pz){
@@ -169,13 +169,13 @@ public class Ball : MonoBehaviour
 			if (fixedPos.y < fixedHeight-diff) fixedPos.y += diff;
 			else if (fixedPos.y > fixedHeight+diff) fixedPos.y -= diff;
 			transform.position = fixedPos;
-			float moveLeft = fixedPos.x - pos3dPrev.x;
-			float moveRight = fixedPos.z - pos3dPrev.z;
-			dir = new Vector3(moveLeft,0,moveRight);
+			float moveX = fixedPos.x - pos3dPrev.x;
+			float moveZ = fixedPos.z - pos3dPrev.z;
+			dir = new Vector3(moveX,0,moveZ);
 			dir.Normalize();
 			// Rolls the carried ball by how far it moved since the last step, so the spin matches
 			// its movement.
-			transform.Rotate(moveRight*150f,0,-moveLeft*150f,Space.Self);
+			transform.Rotate(moveZ*150f,0,-moveX*150f,Space.Self);
 		}else{
 			if (rigid.isKinematic) rigid.isKinematic = false;
 			if (speed > 15){
@@ -251,10 +251,10 @@ public class Ball : MonoBehaviour
 		// Straight ground-plane preview with no gravity or drag: 60 points stepping one sixtieth
 		// of the velocity each.
 		preview[0] = new Vector3(x,0,z);
-		float dd = accX/PREV_STEPS;
-		float yy = accZ/PREV_STEPS;
+		float stepX = accX/PREV_STEPS;
+		float stepZ = accZ/PREV_STEPS;
 		for (int i=1;i<PREV_STEPS;i++){
-			preview[i] = preview[i-1] + new Vector3(dd,0,yy);
+			preview[i] = preview[i-1] + new Vector3(stepX,0,stepZ);
 		}
 
 	}

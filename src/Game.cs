@@ -310,24 +310,24 @@ public partial class Game : Photon.MonoBehaviour
         }
         if (isFastGame || isTutor || isSeason)
         {
-            string Difficulty = "Easy";
+            string difficulty = "Easy";
             switch (pp.level)
             {
                 case 1:
-                    Difficulty = "Normal";
+                    difficulty = "Normal";
                     break;
                 case 2:
-                    Difficulty = "Hard";
+                    difficulty = "Hard";
                     break;
                 case 3:
-                    Difficulty = "Pro";
+                    difficulty = "Pro";
                     break;
             }
             GameEngineSingleton<GameEngineAnalytics>.Instance.LogEvent("Game Settings", new Dictionary<string, object>
             {
                 { "Running", !pp.autoRun ? "Manual" : "Automatic" },
                 { "Time", ((int)timeOptions[pp.time]).ToString() + " min" },
-                { "Difficulty", Difficulty },
+                { "Difficulty", difficulty },
                 { "Players", string.Empty + GameEngineSingleton<PlayerProfile>.Instance.players.ToString() + " players" }
             });
         }
@@ -385,8 +385,7 @@ public partial class Game : Photon.MonoBehaviour
         // Throws if no Location has the chosen scene number, because grid is still null here.
         SpriteRenderer gridRenderer = grid.GetComponent<SpriteRenderer>();
         float gridSizeOutX = gridRenderer.sprite.bounds.size.x * grid.localScale.x;
-        // Width of one tile on x; the name says Y, but it is used as the x step.
-        float gridSizeOutY = gridSizeOutX / nx;
+        float divSizeOutX = gridSizeOutX / nx;
         float gridSizeOutZ = gridRenderer.sprite.bounds.size.y * grid.localScale.y;
         float divSizeOutZ = gridSizeOutZ / nz;
         // Cuts the field sprite into nx*nz sub-sprites placed edge to edge; each is scaled up by
@@ -397,7 +396,7 @@ public partial class Game : Photon.MonoBehaviour
             {
                 GameObject div = new GameObject("Field." + x + "." + z);
                 div.transform.SetParent(locations.transform);
-                div.transform.position = new Vector3(-gridSizeOutX * 0.5f + gridSizeOutY * 0.5f + x * gridSizeOutY, grid.position.y,
+                div.transform.position = new Vector3(-gridSizeOutX * 0.5f + divSizeOutX * 0.5f + x * divSizeOutX, grid.position.y,
                     -gridSizeOutZ * 0.5f + divSizeOutZ * 0.5f + z * divSizeOutZ);
                 div.transform.rotation = Quaternion.Euler(90.0f, 0.0f, 0.0f);
                 div.transform.localScale = new Vector3(grid.localScale.x + 0.01f, grid.localScale.y + 0.01f, grid.localScale.z + 0.01f);
@@ -1104,8 +1103,8 @@ public partial class Game : Photon.MonoBehaviour
             touchEndNodeSpace = Vector3.zero;
             // Wait until penalty player arrives
             int who = penalty == 1 ? 0 : 11;
-            int whoGoal = who + 9;
-            if (distToRunTo(11 - who) < 0.5f && distToRunTo(whoGoal) < 0.5f)
+            int taker = who + 9;
+            if (distToRunTo(11 - who) < 0.5f && distToRunTo(taker) < 0.5f)
             {
                 penaltyStep = 1;
             }
@@ -2136,15 +2135,15 @@ public partial class Game : Photon.MonoBehaviour
         float centerPointZ = (outPos.z > 0 ? 1 : -1) * BLOCKZ * 6.0f;
         // The throw-in taker is searched among KI 1..7 of the team, keepers excluded.
         int skip = out_ != (int)Out.Throwin1 ? 0 + 1 + 11 : 0 + 1;
-        float delay = 9999;
+        float minDist = 9999;
         int who = -1;
         for (int ki = skip; ki < skip + 7; ki++)
         {
             if (!stick[ki].active) continue;
             float sDist = distance(centerPointX, centerPointZ, stick[ki].pos3d.x, stick[ki].pos3d.z);
-            if (sDist < delay)
+            if (sDist < minDist)
             {
-                delay = sDist;
+                minDist = sDist;
                 who = ki;
             }
         }
@@ -2199,11 +2198,11 @@ public partial class Game : Photon.MonoBehaviour
             }
         }
         // Arrange also ball and goalies
-        int who2 = penalty == 1 ? 0 : 11;
-        // The taker is KI 9 or 20; 11 - who2 is the other team's keeper.
-        int who = who2 + 9;
+        int team = penalty == 1 ? 0 : 11;
+        // The taker is KI 9 or 20; 11 - team is the other team's keeper.
+        int who = team + 9;
         stick[who].runTo.Set(MAXZ * dir, 0, 0);
-        stick[11 - who2].runTo.Set(44f * dir, 0, 0);
+        stick[11 - team].runTo.Set(44f * dir, 0, 0);
         ball.reset(35f * dir, 0.0f, 0.0f);
         for (int ki = 0; ki < sticks; ki++)
         {
@@ -2370,37 +2369,37 @@ public partial class Game : Photon.MonoBehaviour
                 // Pass or shot
                 if (Mathf.Abs(stick[hasBall].pos3d.x - ball.x) < 0.5f)
                 {
-                    int who3 = hasBall;
+                    int receiver = hasBall;
                     // Get pass to
                     if (HasCtrl(hasBall))
                     {
                         if (lastButtonPushed == 2)
                         {
-                            who3 = -1;
+                            receiver = -1;
                         }
                         else
                         {
-                            who3 = StickOnUserPassline(who);
+                            receiver = StickOnUserPassline(who);
                         }
                     }
                     else
                     {
                         if (CCRANDOM_0_1() < 0.5f)
                         {
-                            who3 = -1;
+                            receiver = -1;
                         }
                         else
                         {
                             // Random teammate among KI 1..10 (or 12..21), so it skips the keeper;
                             // loops until it hits an active stick.
-                            while (who3 == hasBall || !stick[who3].active)
+                            while (receiver == hasBall || !stick[receiver].active)
                             {
-                                who3 = (int)(CCRANDOM_0_1() * 9.99f) + (goalkick == (int)Out.Goalkick1 ? 0 + 1 : 0 + 12);
+                                receiver = (int)(CCRANDOM_0_1() * 9.99f) + (goalkick == (int)Out.Goalkick1 ? 0 + 1 : 0 + 12);
                             }
                         }
                     }
                     // Generate pass
-                    if (who3 != -1)
+                    if (receiver != -1)
                     {
                         float speedMul = 0.9f + CCRANDOM_0_1() * 0.2f;
                         if (!pp.autoRun && HasCtrl(hasBall))
@@ -2414,7 +2413,7 @@ public partial class Game : Photon.MonoBehaviour
                             // bot uses some random speed
                             speedMul += CCRANDOM_0_1() * 0.5f;
                         }
-                        ball.passTo(stick[who3].pos3d.x, stick[who3].pos3d.z, speedMul, true, true);
+                        ball.passTo(stick[receiver].pos3d.x, stick[receiver].pos3d.z, speedMul, true, true);
                         stat_passes[(int)stick[hasBall].team] += 1;
                     }
                     // Generate long ball
@@ -2440,7 +2439,7 @@ public partial class Game : Photon.MonoBehaviour
                     stick[hasBall].doPass();
                     goalkick = 0;
                     lastButtonPushed = 0;
-                    getBall = who3;
+                    getBall = receiver;
                     hadBall = hasBall;
                     hasBall = -1;
                     SetCtrl(getBall, joypad.currentJoypad);
@@ -2475,15 +2474,15 @@ public partial class Game : Photon.MonoBehaviour
                     // Get pass to header working position
                     if (header)
                     {
-                        float delay = 9999f;
+                        float minDist = 9999f;
                         // Header target: the midfielder or forward nearest the centre line z = 0
                         // inside x 30.
                         for (int ki = team + 5; ki <= team + 10; ki++)
                         {
                             float dist = Mathf.Abs(stick[ki].pos3d.z);
-                            if (dist < delay && stick[ki].pos3d.x * dir > 30f)
+                            if (dist < minDist && stick[ki].pos3d.x * dir > 30f)
                             {
-                                delay = dist;
+                                minDist = dist;
                                 act = ki;
                                 header = true;
                             }
@@ -3539,14 +3538,14 @@ public partial class Game : Photon.MonoBehaviour
                     (stick[hasBall].pos3d.z < 0 && joypad.joy.y > 0.5f) ||
                     (stick[hasBall].pos3d.z > 0 && joypad.joy.y < -0.5f))
                 {
-                    float delay = 9999f;
+                    float minDist = 9999f;
                     for (int ki = team + 5; ki <= team + 10; ki++)
                     {
                         if (ki == hasBall || !stick[ki].active) continue;
                         float dist = Mathf.Abs(stick[ki].pos3d.z);
-                        if (dist < delay && stick[ki].pos3d.x * dir > BLOCKX * 6.0f)
+                        if (dist < minDist && stick[ki].pos3d.x * dir > BLOCKX * 6.0f)
                         {
-                            delay = dist;
+                            minDist = dist;
                             target = ki;
                             header = true;
                         }
@@ -3559,8 +3558,8 @@ public partial class Game : Photon.MonoBehaviour
             }
             else if (target == -1)
             {
-                float delay = 9999f;
-                float delay2 = 0.0f;
+                float minDist = 9999f;
+                float maxDist = 0.0f;
                 // Sometimes, by offence rating, the AI passes to the farthest open player under 40
                 // instead of the nearest one over GOALZ.
                 bool formation = CCRANDOM_0_1() <= pref_offense[t] / 2.0f && stick[hasBall].role != Role.Off;
@@ -3572,14 +3571,14 @@ public partial class Game : Photon.MonoBehaviour
                         if (stick[ki].pos3d.x * dir >= x_)
                         {
                             float dist = dist2Sticks(who, ki);
-                            if (!formation && dist < delay && dist > GOALZ)
+                            if (!formation && dist < minDist && dist > GOALZ)
                             {
-                                delay = dist;
+                                minDist = dist;
                                 target = ki;
                             }
-                            else if (formation && dist > delay2 && dist < 40)
+                            else if (formation && dist > maxDist && dist < 40)
                             {
-                                delay2 = dist;
+                                maxDist = dist;
                                 target = ki;
                             }
                         }
@@ -3588,16 +3587,16 @@ public partial class Game : Photon.MonoBehaviour
                 // Fallback: the nearest teammate of at most one role higher.
                 if (target == -1)
                 {
-                    delay = 9999f;
+                    minDist = 9999f;
                     for (int ki = team + 1; ki < team + 11; ki++)
                     {
                         if (ki == who || !stick[ki].active) continue;
                         if (stick[ki].role <= stick[hasBall].role + 1)
                         {
                             float dist = dist2Sticks(who, ki);
-                            if (dist < delay)
+                            if (dist < minDist)
                             {
-                                delay = dist;
+                                minDist = dist;
                                 target = ki;
                             }
                         }
@@ -3763,7 +3762,7 @@ public partial class Game : Photon.MonoBehaviour
         if (out_ == 0)
         {
             // Receive with closest time and position
-            float delay = 999f;
+            float minDist = 999f;
             int interpolate = -1;
             // Looks at every fifth preview step; preview must hold at least 60 steps.
             for (int ki = 0; ki < 60; ki += 5)
@@ -3790,9 +3789,9 @@ public partial class Game : Photon.MonoBehaviour
                     {
                         dist += BLOCKX;
                     }
-                    if (dist < delay)
+                    if (dist < minDist)
                     {
-                        delay = dist;
+                        minDist = dist;
                         interpolate = ki;
                     }
                 }
@@ -3835,21 +3834,21 @@ public partial class Game : Photon.MonoBehaviour
                     }
                     if (!caught && CCRANDOM_0_1() < 0.9f)
                     {
-                        float rnd = this.rnd(-0.2f, +0.2f);
-                        float wait = this.rnd(-0.2f, +0.2f);
+                        float noiseX = this.rnd(-0.2f, +0.2f);
+                        float noiseZ = this.rnd(-0.2f, +0.2f);
                         bool big = CCRANDOM_0_1() < pref_goalie[t] - 0.1f;
                         if (big)
                         {
                             if (CCRANDOM_0_1() < 0.75f)
                             {
-                                ball.accX *= -0.3f + rnd;
+                                ball.accX *= -0.3f + noiseX;
                                 if (ball.z < 0)
                                 {
-                                    ball.accZ = -Mathf.Abs(ball.accX) - wait;
+                                    ball.accZ = -Mathf.Abs(ball.accX) - noiseZ;
                                 }
                                 else
                                 {
-                                    ball.accZ = +Mathf.Abs(ball.accX) + wait;
+                                    ball.accZ = +Mathf.Abs(ball.accX) + noiseZ;
                                 }
                                 ball.accY *= 1.2f + this.rnd(-0.2f, +0.2f);
                             }
@@ -3865,13 +3864,13 @@ public partial class Game : Photon.MonoBehaviour
                             bool mini = CCRANDOM_0_1() < pref_goalie[t] - 0.1f;
                             if (mini)
                             {
-                                ball.accX *= 0.1f + rnd;
-                                ball.accZ *= 1.2f - wait;
+                                ball.accX *= 0.1f + noiseX;
+                                ball.accZ *= 1.2f - noiseZ;
                             }
                             else
                             {
-                                ball.accX *= 0.25f + rnd;
-                                ball.accZ *= 0.25f + wait;
+                                ball.accX *= 0.25f + noiseX;
+                                ball.accZ *= 0.25f + noiseZ;
                             }
                             ball.accY *= 1.2f + this.rnd(-0.2f, +0.2f);
                         }
@@ -4394,15 +4393,15 @@ public partial class Game : Photon.MonoBehaviour
                 aStick.rotationFixed = true;
             }
             // Set team logos
-            var teamFlagLeft = GameObject.Find("TeamFlagLeft");
+            var teamFlag = GameObject.Find("TeamFlagLeft");
             if (pp.selectedTeam1.logo != null)
             {
-                GameEngineMisc.SpriteFromAtlasToMaterial(pp.selectedTeam1.logo, teamFlagLeft.GetComponent<SkinnedMeshRenderer>().material);
+                GameEngineMisc.SpriteFromAtlasToMaterial(pp.selectedTeam1.logo, teamFlag.GetComponent<SkinnedMeshRenderer>().material);
             }
-            teamFlagLeft = GameObject.Find("TeamFlagRight");
+            teamFlag = GameObject.Find("TeamFlagRight");
             if (pp.selectedTeam2.logo != null)
             {
-                GameEngineMisc.SpriteFromAtlasToMaterial(pp.selectedTeam2.logo, teamFlagLeft.GetComponent<SkinnedMeshRenderer>().material);
+                GameEngineMisc.SpriteFromAtlasToMaterial(pp.selectedTeam2.logo, teamFlag.GetComponent<SkinnedMeshRenderer>().material);
             }
             nextStep(ref intro);
         }

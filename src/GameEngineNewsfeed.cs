@@ -61,16 +61,16 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
     public Texture2D DownloadNewsfeedImage(WWW www, string filename, string filepath)
     {
         var webTex = www.texture;
-        var bystring = filename.Contains(".jpg") ? webTex.EncodeToJPG() : webTex.EncodeToPNG();
+        var bytes = filename.Contains(".jpg") ? webTex.EncodeToJPG() : webTex.EncodeToPNG();
         Destroy(webTex);
         var tex = new Texture2D(4, 4);
-        tex.LoadImage(bystring);
+        tex.LoadImage(bytes);
 
         GameEngineTextureScale.Bilinear(tex, 1024, 1024);
 
-        bystring = filename.Contains(".jpg") ? tex.EncodeToJPG() : tex.EncodeToPNG();
+        bytes = filename.Contains(".jpg") ? tex.EncodeToJPG() : tex.EncodeToPNG();
 
-        File.WriteAllBytes(filepath, bystring);
+        File.WriteAllBytes(filepath, bytes);
 
         Debug.Log("下载图片？？？？----------");
         Debug.Log("GameEngineNewsfeed: Saving downloaded image " + filename + " to " + filepath);
@@ -269,8 +269,8 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
         // Set before instantiating so any re-entrant OnShowNewsfeed call returns instead of
         // opening a second menu.
         this.isShowing = true;
-        var gameObject = (GameObject)Instantiate(gameEngineNewsFeedMenuPrefab);
-        this.gameEngineNewsFeedMenu = gameObject.GetComponent<GameEngineNewsfeedMenu>();
+        var menuObject = Instantiate(gameEngineNewsFeedMenuPrefab);
+        this.gameEngineNewsFeedMenu = menuObject.GetComponent<GameEngineNewsfeedMenu>();
         this.gameEngineNewsFeedMenu.feed = feed;
     }
 

@@ -80,13 +80,13 @@ public partial class Game : Photon.MonoBehaviour
         // Differences are cut to 0.1 steps; beyond 44.9 on x, both axes clamp and return the max
         // (~63.5).
         int max = distanceTableSize - 1;
-        int inx1 = Mathf.Min((int)(Mathf.Abs(x1 - x2) * 10), max);
-        int inx2 = Mathf.Min((int)(Mathf.Abs(z1 - z2) * 10), max);
-        if (inx1 == max)
+        int indexX = Mathf.Min((int)(Mathf.Abs(x1 - x2) * 10), max);
+        int indexZ = Mathf.Min((int)(Mathf.Abs(z1 - z2) * 10), max);
+        if (indexX == max)
         {
-            inx2 = max;
+            indexZ = max;
         }
-        return distanceTable[inx1, inx2];
+        return distanceTable[indexX, indexZ];
     }
 
     public float rnd(float min, float max)

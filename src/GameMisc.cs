@@ -86,18 +86,18 @@ public partial class Game : Photon.MonoBehaviour
     /// </summary>
     private void SetCtrls(int[] list)
     {
-        var pllayersTeamClone = new Team[pp.playersTeam.Length];
-        pp.playersTeam.CopyTo(pllayersTeamClone, 0);
+        var playersTeamClone = new Team[pp.playersTeam.Length];
+        pp.playersTeam.CopyTo(playersTeamClone, 0);
         foreach (int who in list)
         {
             if (!CtrlUsed(who))
             {
-                for (int ki = 0; ki < pllayersTeamClone.Length; ki++)
+                for (int ki = 0; ki < playersTeamClone.Length; ki++)
                 {
-                    if (stick[who].team == pllayersTeamClone[ki])
+                    if (stick[who].team == playersTeamClone[ki])
                     {
                         hasCtrl[ki] = who;
-                        pllayersTeamClone[ki] = Team.NotSet;
+                        playersTeamClone[ki] = Team.NotSet;
                         // One human a stick: the next human of this team takes the next stick.
                         break;
                     }
