@@ -773,7 +773,7 @@ public partial class Game : Photon.MonoBehaviour
             if (((stick[hadBall].team == Team.Team1) == (dir > 0) && stick[hadBall].runDir.x < 0) ||
                 ((stick[hadBall].team == Team.Team1) == (dir < 0) && stick[hadBall].runDir.x > 0))
             {
-                cameraShiftX *= BALLD;
+                cameraShiftX *= 0.25f;
             }
             else
             {
@@ -1027,7 +1027,7 @@ public partial class Game : Photon.MonoBehaviour
         if (foul != 0 && end == 0)
         {
             // Jumps the timer forward by 0.5 s so that the whistle plays only once in this window.
-            if (timer > BALLD && timer < 0.75f)
+            if (timer > 0.25f && timer < 0.75f)
             {
                 timer += 0.5f;
                 PlayWhistle(Whistle.Intervention);
@@ -1498,7 +1498,7 @@ public partial class Game : Photon.MonoBehaviour
             time += 1.0f * deltaTimeFactor;
         }
         // End of the first period, add extra time
-        if (period == 1 && end == 0 && time >= (HALFX + timeAdd) * 3600.0f)
+        if (period == 1 && end == 0 && time >= (45.0f + timeAdd) * 3600.0f)
         {
             if (timeAdd == 0)
             {
@@ -1509,12 +1509,12 @@ public partial class Game : Photon.MonoBehaviour
                 end = 1;
                 timer = 0.0f;
                 kickoff = goalkick = corner = throwin = foul = penalty = 0;
-                time = (HALFX + timeAdd) * 3600.0f;
+                time = (45.0f + timeAdd) * 3600.0f;
                 PlayWhistle(Whistle.KickOff);
             }
         }
         // Period ends in minutes: 45, 90, 105, 120; index 0 is unused.
-        float[] periodEnd = { 0.0f, HALFX, (HALFX * 2), (HALFX * 2) + 15.0f, (HALFX * 2) + 30.0f };
+        float[] periodEnd = { 0.0f, 45.0f, 90.0f, 105.0f, 120.0f };
         if (2 <= period && period <= 4 && end == 0 && time >= (periodEnd[period] + timeAdd) * 3600.0f)
         {
             if (timeAdd == 0)
@@ -1732,11 +1732,11 @@ public partial class Game : Photon.MonoBehaviour
                         {
                             if (Mathf.Abs(stick[ki].pos3d.x) < BLOCKX)
                             {
-                                stick[ki].runTo.Set(0, 0, -(HALFZ * 2) - ki * BLOCKX * BALLD);
+                                stick[ki].runTo.Set(0, 0, -(HALFZ * 2) - ki * BLOCKX * 0.25f);
                             }
                             else
                             {
-                                stick[ki].runTo.Set(0, 0, -(HALFZ + BLOCKZ * 0.5f) - ki * BLOCKX * BALLD);
+                                stick[ki].runTo.Set(0, 0, -(HALFZ + BLOCKZ * 0.5f) - ki * BLOCKX * 0.25f);
                             }
                         }
                         else
@@ -1783,7 +1783,7 @@ public partial class Game : Photon.MonoBehaviour
         float[] pos = { -5f * (!isSpace ? 8.8f : 8.7f), 0f, -5.5f * BLOCKX, -3.2f * BLOCKZ, -6f * BLOCKX, -1f * BLOCKZ, -6f * BLOCKX, 1f * BLOCKZ, -5.5f * BLOCKX, 3.2f * BLOCKZ, -3.5f * BLOCKX, -2.8f * BLOCKZ, -3f * BLOCKX, 0f * BLOCKZ, -3.5f * BLOCKX, 2.8f * BLOCKZ, -1f * BLOCKX, -2.5f * BLOCKZ, -1f * BLOCKX, 0f * BLOCKZ, -1f * BLOCKX, 2.5f * BLOCKZ, };
         Role[] pos2 = { Role.Goal, Role.Def, Role.Def, Role.Def, Role.Def, Role.Mid, Role.Mid, Role.Mid, Role.Off, Role.Off, Role.Off };
 
-        float[] periodEnd = { 0.0f, HALFX, (HALFX * 2), (HALFX * 2) + 15.0f, (HALFX * 2) + 30.0f };
+        float[] periodEnd = { 0.0f, 45.0f, 90.0f, 105.0f, 120.0f };
         if (period <= 4)
         {
             // Reset the clock to this period's start before period increments; 0..4 cover the
@@ -2201,7 +2201,7 @@ public partial class Game : Photon.MonoBehaviour
         int team = penalty == 1 ? 0 : 11;
         // The taker is KI 9 or 20; 11 - team is the other team's keeper.
         int who = team + 9;
-        stick[who].runTo.Set(MAXZ * dir, 0, 0);
+        stick[who].runTo.Set(31.0f * dir, 0, 0);
         stick[11 - team].runTo.Set(44f * dir, 0, 0);
         ball.reset(35f * dir, 0.0f, 0.0f);
         for (int ki = 0; ki < sticks; ki++)
@@ -3608,7 +3608,7 @@ public partial class Game : Photon.MonoBehaviour
             if (target != -1)
             {
                 float dist = dist2Sticks(hasBall, target);
-                dist *= BALLD;
+                dist *= 0.25f;
                 float forceMin = 0.4f + timeBall * 1.0f;
                 float forceMax = 0.6f + pref_offense[t] * 0.5f;
                 if (stick[hasBall].role == Role.Goal)
@@ -3697,7 +3697,7 @@ public partial class Game : Photon.MonoBehaviour
         float z_ = stick[who].pos3d.z;
 
         // Header only once the jump kick is past 0.3 s and the ball is head high.
-        if (stick[who].kick == 2 && stick[who].timer > GOALY / 10.0f && distToBall(who) < 1.0f &&
+        if (stick[who].kick == 2 && stick[who].timer > 0.3f && distToBall(who) < 1.0f &&
             ball.y > GOALY - 0.3f && ball.y < BLOCKZ * 0.9f)
         {
             float dirX = HALFX * dir;
@@ -3856,7 +3856,7 @@ public partial class Game : Photon.MonoBehaviour
                             {
                                 ball.accX *= 0.3f;
                                 ball.accZ *= 0.3f;
-                                ball.accY = HALFZ;
+                                ball.accY = 25.0f;
                             }
                         }
                         else
@@ -3978,7 +3978,7 @@ public partial class Game : Photon.MonoBehaviour
     {
         // Only opponents of the carrier, or anyone on a loose ball that is fast or has flown 0.25
         // s.
-        bool applies = hasBall != who && (hasBall == -1 || stick[who].team != stick[hasBall].team) && (ball.flyTime > BALLD || ball.speed >= 40f);
+        bool applies = hasBall != who && (hasBall == -1 || stick[who].team != stick[hasBall].team) && (ball.flyTime > 0.25f || ball.speed >= 40f);
         if (!applies) return;
         // Timing
         float grace = 1.0f;
@@ -4366,8 +4366,8 @@ public partial class Game : Photon.MonoBehaviour
             // Standard positions at the middle line
             if (!isSpace)
             {
-                stick[ki].pos3d.Set((-3.2f + ki * BALLD + CCRANDOM_MINUS1_1() * 0.02f) * BLOCKX, 0.0f, (-1.0f + CCRANDOM_MINUS1_1() * 0.03f) * BLOCKX);
-                stick[ki + 11].pos3d.Set((+3.2f - ki * BALLD + CCRANDOM_MINUS1_1() * 0.02f) * BLOCKX, 0.0f, (-1.0f + CCRANDOM_MINUS1_1() * 0.03f) * BLOCKX);
+                stick[ki].pos3d.Set((-3.2f + ki * 0.25f + CCRANDOM_MINUS1_1() * 0.02f) * BLOCKX, 0.0f, (-1.0f + CCRANDOM_MINUS1_1() * 0.03f) * BLOCKX);
+                stick[ki + 11].pos3d.Set((+3.2f - ki * 0.25f + CCRANDOM_MINUS1_1() * 0.02f) * BLOCKX, 0.0f, (-1.0f + CCRANDOM_MINUS1_1() * 0.03f) * BLOCKX);
                 stick[ki].runTo = stick[ki].pos3d;
                 stick[ki + 11].runTo = stick[ki + 11].pos3d;
             }
@@ -4693,7 +4693,7 @@ public partial class Game : Photon.MonoBehaviour
         }
 
         //2. ball was played, next ball
-        if (skillgameStep == 1 && hasBall == -1 && timer > BALLD)
+        if (skillgameStep == 1 && hasBall == -1 && timer > 0.25f)
         {
             hud.warningText.gameObject.SetActive(false);
             skillgameStep = 2;
