@@ -102,7 +102,7 @@ public class CameraMove : MonoBehaviour
 
                 float destY = follow.transform.position.y;
                 if (destY < 0) destY = 0;
-                dif = new Vector3(destX*0.9f, camY + (destY*0.3f) , camZ + follow.transform.position.z*0.6f) - new Vector3(transform.position.x, transform.position.y, transform.position.z);
+                dif = new Vector3(destX*0.9f, camY + (destY*0.3f) , camZ + follow.transform.position.z*0.6f) - transform.position;
                 dif.x += shiftX;
 
 

@@ -132,8 +132,7 @@ public class ChangeCharacterColor : MonoBehaviour, IBeginDragHandler, IEndDragHa
     public void OnEndDrag(PointerEventData eventData)
     {
         startDrag = true;
-        float dragDif = 0;
-        dragDif = positionOnDragStart.x - eventData.position.x;
+        float dragDif = positionOnDragStart.x - eventData.position.x;
 
         fastSwipe = false;
         fastSwipeTimer = false;

@@ -17,6 +17,6 @@ public class FlagWave : MonoBehaviour {
 		ang += Time.unscaledDeltaTime*8f;
 		// Sway swings between 0 and 2 degrees about the original z rotation, using unscaled time
 		// so it keeps moving while paused.
-		transform.localRotation = Quaternion.Euler(org.x,org.y,org.z+Mathf.Sin(start+ang)*1+1f);
+		transform.localRotation = Quaternion.Euler(org.x,org.y,org.z+Mathf.Sin(start+ang)+1f);
 	}
 }

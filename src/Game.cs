@@ -328,7 +328,7 @@ public partial class Game : Photon.MonoBehaviour
                 { "Running", !pp.autoRun ? "Manual" : "Automatic" },
                 { "Time", ((int)timeOptions[pp.time]).ToString() + " min" },
                 { "Difficulty", difficulty },
-                { "Players", string.Empty + GameEngineSingleton<PlayerProfile>.Instance.players.ToString() + " players" }
+                { "Players", GameEngineSingleton<PlayerProfile>.Instance.players.ToString() + " players" }
             });
         }
         if (isTutor || isShootout || isSkillgame)
@@ -600,62 +600,60 @@ public partial class Game : Photon.MonoBehaviour
 
     void Update()
     {
+        // All timers advance before the intro and skill-game early returns, so they keep
+        // running in those phases too.
+        timer += deltaTime;
+        timerSound += deltaTime; // Sound timer
+        life += deltaTime;
+        timeSincePrepareKickoff += deltaTime;
+
+        if (pp.autoRun)
         {
-            // All timers advance before the intro and skill-game early returns, so they keep
-            // running in those phases too.
-            timer += deltaTime;
-            timerSound += deltaTime; // Sound timer
-            life += deltaTime;
-            timeSincePrepareKickoff += deltaTime;
+            joypad.showControls = false;
+            getAutoRunTouch();
+        }
 
-            if (pp.autoRun)
+        // While the intro runs, nothing else is updated.
+        if (intro != 0)
+        {
+            doIntro();
+            return;
+        }
+
+        if (isSkillgame)
+        {
+            showSkillgameInfo();
+            moveCamera();
+            updateSkillgame();
+            return;
+        }
+
+        if (!playbackModeActive)
+        {
+            if (isTutor)
             {
-                joypad.showControls = false;
-                getAutoRunTouch();
+                ShowTutor();
             }
-
-            // While the intro runs, nothing else is updated.
-            if (intro != 0)
+            else if (pp.level == 0 && !isShootout)
             {
-                doIntro();
-                return;
+                ShowEasyGameInfo();
             }
-
-            if (isSkillgame)
+            // Order matters: goals and outs found in checkBall are acted on by gameStarters in
+            // the next frame, and updateTime reads the state that updateSticks has just set.
+            moveCamera();
+            gameStarters();
+            checkBall();
+            changeControl();
+            handlePenalty();
+            updateSticks();
+            updateTime();
+            endPeriodAndGame();
+            // Recording starts only 1 s after a kick-off is prepared; prepareKickoff resets
+            // the recorder.
+            if (isRecordingSupported && !IsPause() && timeSincePrepareKickoff >= 1)
             {
-                showSkillgameInfo();
-                moveCamera();
-                updateSkillgame();
-                return;
-            }
-
-            if (!playbackModeActive)
-            {
-                if (isTutor)
-                {
-                    ShowTutor();
-                }
-                else if (pp.level == 0 && !isShootout)
-                {
-                    ShowEasyGameInfo();
-                }
-                // Order matters: goals and outs found in checkBall are acted on by gameStarters in
-                // the next frame, and updateTime reads the state that updateSticks has just set.
-                moveCamera();
-                gameStarters();
-                checkBall();
-                changeControl();
-                handlePenalty();
-                updateSticks();
-                updateTime();
-                endPeriodAndGame();
-                // Recording starts only 1 s after a kick-off is prepared; prepareKickoff resets
-                // the recorder.
-                if (isRecordingSupported && !IsPause() && timeSincePrepareKickoff >= 1)
-                {
-                    recordedFrame = true;
-                    recorder.Record(time, deltaTime);
-                }
+                recordedFrame = true;
+                recorder.Record(time, deltaTime);
             }
         }
     }
@@ -1270,7 +1268,7 @@ public partial class Game : Photon.MonoBehaviour
                     }
                     hud.SetPenaltyResult(
                         penalty,
-                        goal == 0 ? false : true,
+                        goal != 0,
                         (shootout - 1) / 2);
                     // The keeper (0 or 11) celebrates a save; the kick-off forward (9 or 20)
                     // celebrates a goal.
@@ -1480,10 +1478,9 @@ public partial class Game : Photon.MonoBehaviour
                 stat_ball[(int)stick[hadBall].team]++;
             }
         }
-        // Time stands still
         if (start == 0 || end != 0 || isTutor || shootout != 0 || IsPause())
         {
-            time = time;
+            // Time stands still
         }
         else if (isGameRunning)
         {
@@ -2784,7 +2781,7 @@ public partial class Game : Photon.MonoBehaviour
                         }
                         else if (rnd > 0.6f)
                         {
-                            ballZ = ballZ;
+                            // ballZ keeps its side
                         }
                         else
                         {
@@ -3315,7 +3312,7 @@ public partial class Game : Photon.MonoBehaviour
     {
         if (isGameRunning && hasBall != -1)
         {
-            if ((stick[hasBall].run != 0 || stick[hasBall].receive != 0 || stick[hasBall].pass != 0 || stick[hasBall].kick != 0))
+            if (stick[hasBall].run != 0 || stick[hasBall].receive != 0 || stick[hasBall].pass != 0 || stick[hasBall].kick != 0)
             {
                 float BALLR = BLOCKX * 0.12f;
                 // Ball moves halfway from its place to a point ahead of the feet, eased each

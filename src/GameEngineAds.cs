@@ -142,13 +142,11 @@ public class GameEngineAds : GameEngineSingleton<GameEngineAds>
         Debug.Log("GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig.getBool(, false)" + GameEngineAppConfig.Instance.appConfig.getBool("Ads/Networks/Heyzap/Enabled", false));
         if (GameEngineAppConfig.Instance.appConfig.getBool("Ads/Networks/Heyzap/Enabled", false))
         {
+            // The adapter is created once and never replaced. If Heyzap is disabled in a later
+            // config, an adapter that already exists stays active.
+            if (adapter == null)
             {
-                // The adapter is created once and never replaced. If Heyzap is disabled in a later
-                // config, an adapter that already exists stays active.
-                if (adapter == null)
-                {
-                    adapter = new GameEngineAdsAdapterHeyzap();
-                }
+                adapter = new GameEngineAdsAdapterHeyzap();
             }
         }
         else
@@ -804,7 +802,7 @@ public class GameEngineAds : GameEngineSingleton<GameEngineAds>
         UnityEngine.Rect banner;
         // While no banner is wanted, or it is forced hidden, an empty rect is reported so
         // listeners reserve no space for it.
-        if (((bannerShouldBeVisible == false) || (forceBannerHidden == true)))
+        if ((bannerShouldBeVisible == false) || (forceBannerHidden == true))
         {
             banner = new UnityEngine.Rect(0, 0, 0, 0);
         }

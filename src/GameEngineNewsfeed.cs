@@ -142,7 +142,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 
     void OnAppConfigDownloaded()
     {
-        if ((GameEngineAppConfig.Instance.appConfig == null))
+        if (GameEngineAppConfig.Instance.appConfig == null)
         {
             return;
         }
@@ -397,7 +397,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
         }
 
         // A location on neither list, or no "All" entry, means nothing shows.
-        if ((DateTime.Now > nextShowDate))
+        if (DateTime.Now > nextShowDate)
         {
             if (GameEngineMisc.CommaSeparatedStringMatches(hideLocations, location) || GameEngineMisc.CommaSeparatedStringMatches(hideLocations, "All"))
             {

@@ -133,10 +133,10 @@ public class GameEngineNewsfeedMenu : MonoBehaviour
     {
         Debug.Log("GameEngineNewsfeedMenu.start----------");
 
-        audioSource = base.GetComponent<AudioSource>();
+        audioSource = GetComponent<AudioSource>();
         OnScreenPropertiesChanged();
         // Moved last so it draws above its sibling UI.
-        base.transform.SetAsLastSibling();
+        transform.SetAsLastSibling();
 
         GameEngineSingleton<GameEngineAnalytics>.Instance.LogEvent("Newsfeed Show", new Dictionary<string, object>() { { "Campagin", feed.name } });
 
@@ -204,7 +204,7 @@ public class GameEngineNewsfeedMenu : MonoBehaviour
         // Waits half a second of real time so the click sound can play before the object is
         // destroyed.
         float start = Time.realtimeSinceStartup;
-        while ((Time.realtimeSinceStartup < (start + 0.5f)))
+        while (Time.realtimeSinceStartup < start + 0.5f)
         {
             yield return null;
         }

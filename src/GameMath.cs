@@ -9,8 +9,7 @@ public partial class Game : Photon.MonoBehaviour
         get
         {
             // Frame time relative to 60 fps, for example 1.0 at 16.7 ms and 2.0 at 30 fps.
-            float deltaTimeFactor = deltaTime / 0.016666668f;
-            return deltaTimeFactor;
+            return deltaTime / (1.0f / 60.0f);
         }
     }
 
@@ -18,8 +17,7 @@ public partial class Game : Photon.MonoBehaviour
     {
         get
         {
-            float deltaTime = Time.deltaTime;
-            return deltaTime;
+            return Time.deltaTime;
         }
     }
 

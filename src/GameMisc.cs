@@ -177,9 +177,8 @@ public partial class Game : Photon.MonoBehaviour
 
     public static float angleDiff(Stick stick, float point1x, float point1y, float point2x, float point2y)
     {
-        float angle = Vector2.Angle(new Vector2(point1x - stick.pos3d.x, point1y - stick.pos3d.z),
+        return Vector2.Angle(new Vector2(point1x - stick.pos3d.x, point1y - stick.pos3d.z),
             new Vector2(point2x - stick.pos3d.x, point2y - stick.pos3d.z));
-        return angle;
     }
 
     public void startCam()
