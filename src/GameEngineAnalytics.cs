@@ -123,7 +123,7 @@ public class GameEngineAnalytics : GameEngineSingleton<GameEngineAnalytics>
         {
             // The value is widened to long for the Google hit builder. The dictionary is still not
             // sent to Google.
-            googleAnalytics.LogEvent(new EventHitBuilder().SetEventCategory(eventName).SetEventAction(action).SetEventValue((long)value));
+            googleAnalytics.LogEvent(new EventHitBuilder().SetEventCategory(eventName).SetEventAction(action).SetEventValue(value));
         }
     }
 
@@ -142,7 +142,7 @@ public class GameEngineAnalytics : GameEngineSingleton<GameEngineAnalytics>
         GameEngineAnalyticsUnity.Instance.LogEvent(eventName, eventData);
         if (googleAnalytics != null)
         {
-            googleAnalytics.LogEvent(new EventHitBuilder().SetEventCategory(eventName).SetEventAction(action).SetEventLabel(label).SetEventValue((long)value));
+            googleAnalytics.LogEvent(new EventHitBuilder().SetEventCategory(eventName).SetEventAction(action).SetEventLabel(label).SetEventValue(value));
         }
     }
 

@@ -293,12 +293,12 @@ public class MenuGameModeQuickGame : Menu {
 
     public void OnWatchVideoClickedLeft() {
         GameEngineSingleton<GameEngineAudio>.Instance.Click();
-        GameEngineSingleton<GameEngineAds>.Instance.ShowRewardedVideo(new Action(OnRewardedInterstitialCompleteLeft));
+        GameEngineSingleton<GameEngineAds>.Instance.ShowRewardedVideo(OnRewardedInterstitialCompleteLeft);
     }
 
     public void OnWatchVideoClickedRight() {
         GameEngineSingleton<GameEngineAudio>.Instance.Click();
-        GameEngineSingleton<GameEngineAds>.Instance.ShowRewardedVideo(new Action(OnRewardedInterstitialCompleteRight));
+        GameEngineSingleton<GameEngineAds>.Instance.ShowRewardedVideo(OnRewardedInterstitialCompleteRight);
     }
 
     public void SelectSeason(GameEngineSnapScrollView scrollView, Transform panelSeasonNodes, Transform panelTeamNodes, PanelSeasonSmallPreviewNode seasonNode) {
