@@ -2886,61 +2886,61 @@ public partial class Game : Photon.MonoBehaviour
             }
             stick[who].dontWalk = false;
             float start = 20.0f;
-            float offX = 0.0f;
-            float offY = 0.0f;
+            float minX = 0.0f;
+            float maxX = 0.0f;
             float wheelX = CCRANDOM_0_1() * 5;
             if (danger)
             {
                 wheelX *= -1;
                 if (stick[who].role == Role.Def)
                 {
-                    offX = -HALFX / 1.5f;
-                    offY = -HALFX / 2.25f;
+                    minX = -HALFX / 1.5f;
+                    maxX = -HALFX / 2.25f;
                 }
                 else if (stick[who].role == Role.Mid)
                 {
-                    offX = -HALFX / 2.25f;
-                    offY = -HALFX / 9f;
+                    minX = -HALFX / 2.25f;
+                    maxX = -HALFX / 9f;
                 }
                 else if (stick[who].role == Role.Off)
                 {
-                    offX = -HALFX / 4.5f;
-                    offY = +HALFX / 9f;
+                    minX = -HALFX / 4.5f;
+                    maxX = +HALFX / 9f;
                 }
             }
             else if (done)
             {
                 if (stick[who].role == Role.Def)
                 {
-                    offX = -HALFX / 1.5f;
-                    offY = 0f;
+                    minX = -HALFX / 1.5f;
+                    maxX = 0f;
                 }
                 else if (stick[who].role == Role.Mid)
                 {
                     wheelX += 5.0f;
-                    offX = -HALFX / 3f;
-                    offY = +HALFX / 3f;
+                    minX = -HALFX / 3f;
+                    maxX = +HALFX / 3f;
                 }
                 else if (stick[who].role == Role.Off)
                 {
                     wheelX += 10.0f;
-                    offX = -HALFX / 9f;
-                    offY = HALFZ;
+                    minX = -HALFX / 9f;
+                    maxX = HALFZ;
                 }
             }
 
             if (danger || done)
             {
-                // The stick moves between offX and offY as the ball moves, plus random drift; at
+                // The stick moves between minX and maxX as the ball moves, plus random drift; at
                 // ball_x = 20 it moves by the full range.
-                float dest = x_ + ball_x / start * (offY - offX) + wheelX;
-                if (dest > offY)
+                float dest = x_ + ball_x / start * (maxX - minX) + wheelX;
+                if (dest > maxX)
                 {
-                    dest = offY + wheelX;
+                    dest = maxX + wheelX;
                 }
-                if (dest < offX)
+                if (dest < minX)
                 {
-                    dest = offX + wheelX;
+                    dest = minX + wheelX;
                 }
                 float act = stick[who].runTo.x * dir;
                 // Only moves the target when it is off by a margin, to avoid jitter; the margin is
